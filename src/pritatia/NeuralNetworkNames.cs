@@ -1,0 +1,21 @@
+using System;
+
+namespace pritatia
+{
+    public class NeuralNetworkNames
+    {
+        public NeuralNetworkNames()
+        {
+
+        }
+
+        public static string GenerateName(string saveName = "NeuralNetwork" )
+        {
+            string name = string.Empty;
+
+            name = "(" + DateTime.Now.Day + "_" + DateTime.Now.Month + ")" + saveName + "(" + DateTime.Now.Hour + "_" + DateTime.Now.Minute + ")";
+
+            return name;
+        }
+    }
+}
