@@ -1,4 +1,5 @@
 using UnityEngine;
+using pritatia.NEAT;
 using System.Linq;
 using System.Collections.Generic;
 

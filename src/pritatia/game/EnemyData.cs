@@ -7,7 +7,7 @@
  */
 using UnityEngine;
 using pritatia.game;
-using RoundSystem;
+using Wave = pritatia.game.RoundSystem.Wave;
 
 namespace pritatia.game
 {

@@ -1,0 +1,143 @@
+/*
+ * Stands in for Unity's player (not Unity itself): sets up the project, loads the scene named on
+ * the command line, runs its frame loop on scripted input and prints the log.
+ *
+ *   Player.exe <scene> [frames] [--seed=N] [event ...]
+ *
+ * Each event is <frames>:<action>, where <frames> is one frame (60), a range held over those frames
+ * (100-160) or "end" (after the last frame and OnApplicationQuit). Actions:
+ *   Tab, Space, Mouse0, LeftShift, ...   a key held on those frames (a KeyCode name)
+ *   Horizontal=1, "Mouse X=-0.5"         an input axis set on those frames
+ *   mouse=960,540                        the mouse position in pixels from the bottom left
+ *   click=Name                           a UI click on the named object
+ *   inspect=Name[,Name...]               print what the inspector shows of the named objects
+ */
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Program
+    {
+        private class ScriptEvent
+        {
+            public int from, to;
+            public bool atEnd;
+            public string action;
+        }
+
+        public static int Main(string[] args)
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            List<string> rest = new List<string>();
+            int seed = 1;
+            foreach (string arg in args)
+            {
+                if (arg.StartsWith("--seed=")) seed = int.Parse(arg.Substring(7));
+                else rest.Add(arg);
+            }
+            if (rest.Count == 0)
+            {
+                Console.Error.WriteLine("usage: Player.exe <scene> [frames] [--seed=N] [event ...]");
+                Console.Error.WriteLine("scenes: " + string.Join(", ", Project.SceneNames));
+                return 2;
+            }
+            int frames = 600;
+            int first = 1;
+            if (rest.Count > 1 && int.TryParse(rest[1], out frames)) first = 2;
+            else frames = 600;
+
+            List<ScriptEvent> script = new List<ScriptEvent>();
+            for (int i = first; i < rest.Count; i++) script.Add(Parse(rest[i]));
+
+            Project.Setup(seed);
+            Engine.LoadScene(rest[0]);
+            Run(frames, script);
+            return 0;
+        }
+
+        private static ScriptEvent Parse(string text)
+        {
+            int colon = text.IndexOf(':');
+            if (colon < 0) throw new ArgumentException("An event is <frames>:<action>: " + text);
+            ScriptEvent e = new ScriptEvent { action = text.Substring(colon + 1) };
+            string when = text.Substring(0, colon);
+            if (when == "end") e.atEnd = true;
+            else
+            {
+                string[] range = when.Split('-');
+                e.from = int.Parse(range[0]);
+                e.to = range.Length > 1 ? int.Parse(range[1]) : e.from;
+            }
+            return e;
+        }
+
+        private static void Run(int frames, List<ScriptEvent> script)
+        {
+            HashSet<KeyCode> keys = new HashSet<KeyCode>();
+            foreach (ScriptEvent e in script)
+                if (IsKey(e.action)) keys.Add((KeyCode)Enum.Parse(typeof(KeyCode), e.action));
+
+            for (int frame = 1; frame <= frames; frame++)
+            {
+                foreach (KeyCode key in keys) Input.SetKey(key, false);
+                foreach (string axis in Project.Axes) Input.SetAxis(axis, 0f);
+                foreach (ScriptEvent e in script)
+                {
+                    if (e.atEnd || frame < e.from || frame > e.to) continue;
+                    if (IsKey(e.action)) Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), e.action), true);
+                    else if (e.action.StartsWith("mouse="))
+                    {
+                        string[] xy = e.action.Substring(6).Split(',');
+                        Input.SetMousePosition(new Vector3(float.Parse(xy[0]), float.Parse(xy[1]), 0f));
+                    }
+                    else if (e.action.Contains("=") && !e.action.StartsWith("click=") && !e.action.StartsWith("inspect="))
+                    {
+                        int eq = e.action.IndexOf('=');
+                        Input.SetAxis(e.action.Substring(0, eq), float.Parse(e.action.Substring(eq + 1)));
+                    }
+                }
+                Engine.Frame();
+                foreach (ScriptEvent e in script)
+                {
+                    if (e.atEnd || frame != e.from) continue;
+                    if (e.action.StartsWith("click=")) Click(e.action.Substring(6));
+                }
+                foreach (ScriptEvent e in script)
+                    if (!e.atEnd && frame == e.from && e.action.StartsWith("inspect="))
+                        Inspector.Print(e.action.Substring(8).Split(','));
+            }
+            Engine.Quit();
+            foreach (ScriptEvent e in script)
+                if (e.atEnd && e.action.StartsWith("inspect="))
+                    Inspector.Print(e.action.Substring(8).Split(','));
+        }
+
+        private static bool IsKey(string action)
+        {
+            KeyCode key;
+            return !action.Contains("=") && Enum.TryParse(action, out key);
+        }
+
+        /// <summary> A UI click: what the EventSystem would deliver to the named object. </summary>
+        public static void Click(string name)
+        {
+            GameObject target = GameObject.Find(name);
+            if (target == null)
+            {
+                Engine.Write("click: no active object named " + name);
+                return;
+            }
+            Engine.Write("click " + name);
+            foreach (Component c in target.GetComponents<Component>())
+            {
+                if (c is UnityEngine.EventSystems.IPointerClickHandler)
+                    ((UnityEngine.EventSystems.IPointerClickHandler)c).OnPointerClick(
+                        new UnityEngine.EventSystems.PointerEventData(UnityEngine.Object.FindObjectOfType<UnityEngine.EventSystems.EventSystem>()));
+                if (c is UIClick) ((UIClick)c).Invoke();
+            }
+        }
+    }
+}

@@ -1,0 +1,87 @@
+/*
+ * Part of the stand-in for Unity's player: each scene's objects, built in code as Unity would load
+ * them from the scene file (shared/SCENES.md says what each must hold).
+ */
+using System;
+using pritatia.game;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityStandardAssets.SceneUtils;
+
+namespace Player
+{
+    public static class Scenes
+    {
+        public static Action Builder(string name)
+        {
+            switch (name)
+            {
+                case "MenuScene": return MenuScene;
+                case "gameSceneBP": return GameScene;
+                case "gameSceneNEAT": return GameScene;
+                case "hopfieldGrid": return HopfieldGrid;
+                default: return Empty;
+            }
+        }
+
+        /// <summary> A scene whose own pieces are not built: floor and GameMaster only. </summary>
+        private static void Empty()
+        {
+            Prefabs.Arena();
+            Prefabs.GameMaster();
+        }
+
+        /// <summary> The player against the rounds: shared by both game scenes. </summary>
+        private static void GameScene()
+        {
+            Prefabs.Arena();
+            Canvas canvas = Prefabs.GameMaster();
+            Prefabs.Player(new Vector3(0, 1, 0), canvas);
+            Prefabs.Rounds(canvas, new Vector3(0, 0, 15));
+        }
+
+        /// <summary>
+        /// The menu (instantiated at run time from its prefab, one item per scene and a web link),
+        /// the EventSystem check, and the sample controls: a level reset button, a camera switch
+        /// and a target placed with the mouse on a floor.
+        /// </summary>
+        private static void MenuScene()
+        {
+            GameObject menuUI = Build.Obj("MenuUI");
+            SceneAndURLLoader loader = menuUI.AddComponent<SceneAndURLLoader>();
+            Build.Obj("PauseMenu", menuUI.transform).AddComponent<PauseMenu>();
+            foreach (string scene in Project.SceneNames)
+                if (scene != "MenuScene") Build.Button(scene, menuUI.transform, loader, "SceneLoad", scene);
+            Build.Button("Website", menuUI.transform, loader, "LoadURL", "https://example.com/");
+            Build.Obj("LevelReset", menuUI.transform).AddComponent<LevelReset>();
+            Build.Obj("MenuLoader").AddComponent<MenuSceneLoader>().menuUI = Build.Prefab(menuUI);
+
+            GameObject eventSystem = Build.Obj("EventSystem");
+            eventSystem.AddComponent<EventSystem>();
+            Build.Obj("EventSystemChecker").AddComponent<EventSystemChecker>().eventSystem = Build.Prefab(eventSystem);
+
+            Prefabs.Arena();
+            Camera main = Build.Cam("MainCamera", null, new Vector3(0, 10, -10), new Vector3(45, 0, 0), "MainCamera");
+            Camera top = Build.Cam("TopCamera", null, new Vector3(0, 20, 0), new Vector3(90, 0, 0));
+            Camera side = Build.Cam("SideCamera", null, new Vector3(-15, 3, 0), new Vector3(0, 90, 0));
+            top.gameObject.SetActive(false);
+            side.gameObject.SetActive(false);
+            CameraSwitch cameraSwitch = Build.Obj("CameraSwitch").AddComponent<CameraSwitch>();
+            cameraSwitch.objects = new[] { main.gameObject, top.gameObject, side.gameObject };
+            cameraSwitch.text = Build.Label("CameraName", cameraSwitch.transform);
+            Build.Button("NextCamera", cameraSwitch.transform, cameraSwitch, "NextCamera");
+
+            Build.Obj("Target", null, new Vector3(0, 1.5f, 0)).AddComponent<PlaceTargetWithMouse>();
+        }
+
+        /// <summary> The Hopfield network's grid: its first child is the cell that the rest are cloned from. </summary>
+        private static void HopfieldGrid()
+        {
+            GameObject grid = Build.Obj("Grid");
+            GameObject cell = Build.Obj("Cell", grid.transform, new Vector3(-4.375f, 4.375f, 0));
+            cell.AddComponent<GridCell>();
+            grid.AddComponent<Grid>().gridCell = cell;
+        }
+    }
+}
