@@ -257,6 +257,19 @@ namespace Player
             return rounds;
         }
 
+        /// <summary>
+        /// The companion's on-screen controls: "ButtonUI" with one button per controller action
+        /// (each lit through the Image on its first child) and "Marker", the virtual mouse.
+        /// </summary>
+        public static void CompanionUI(Canvas canvas)
+        {
+            GameObject buttons = Build.Obj("ButtonUI", canvas.transform);
+            string[] names = { "Left", "Right", "Up", "Down", "Jump", "Fire" };
+            foreach (string name in names)
+                Build.Obj("Light", Build.Obj(name, buttons.transform).transform).AddComponent<Image>();
+            Build.Obj("Marker", canvas.transform).AddComponent<Image>();
+        }
+
         /// <summary> Resources/Prefabs/ParticleSystems/DeathCloud. </summary>
         public static GameObject DeathCloud()
         {

@@ -49,12 +49,16 @@ namespace Player
             if (rest.Count > 1 && int.TryParse(rest[1], out frames)) first = 2;
             else frames = 600;
 
-            List<ScriptEvent> script = new List<ScriptEvent>();
-            for (int i = first; i < rest.Count; i++) script.Add(Parse(rest[i]));
-
             Project.Setup(seed);
             Engine.LoadScene(rest[0]);
-            Run(frames, script);
+            List<string> events = rest.GetRange(first, rest.Count - first);
+            Play(frames, events);
+            Engine.Quit();
+            foreach (string text in events)
+            {
+                ScriptEvent e = Parse(text);
+                if (e.atEnd && e.action.StartsWith("inspect=")) Inspector.Print(e.action.Substring(8).Split(','));
+            }
             return 0;
         }
 
@@ -74,13 +78,20 @@ namespace Player
             return e;
         }
 
-        private static void Run(int frames, List<ScriptEvent> script)
+        /// <summary>
+        /// Runs the loaded scene for a number of frames on scripted events, whose frame numbers are
+        /// Time.frameCount's ("end" events are left to the caller).
+        /// </summary>
+        public static void Play(int frames, IList<string> events)
         {
+            List<ScriptEvent> script = new List<ScriptEvent>();
+            foreach (string text in events) script.Add(Parse(text));
             HashSet<KeyCode> keys = new HashSet<KeyCode>();
             foreach (ScriptEvent e in script)
                 if (IsKey(e.action)) keys.Add((KeyCode)Enum.Parse(typeof(KeyCode), e.action));
 
-            for (int frame = 1; frame <= frames; frame++)
+            int last = Time.frameCount + frames;
+            for (int frame = Time.frameCount + 1; frame <= last; frame++)
             {
                 foreach (KeyCode key in keys) Input.SetKey(key, false);
                 foreach (string axis in Project.Axes) Input.SetAxis(axis, 0f);
@@ -109,10 +120,6 @@ namespace Player
                     if (!e.atEnd && frame == e.from && e.action.StartsWith("inspect="))
                         Inspector.Print(e.action.Substring(8).Split(','));
             }
-            Engine.Quit();
-            foreach (ScriptEvent e in script)
-                if (e.atEnd && e.action.StartsWith("inspect="))
-                    Inspector.Print(e.action.Substring(8).Split(','));
         }
 
         private static bool IsKey(string action)

@@ -18,27 +18,38 @@ namespace Player
             switch (name)
             {
                 case "MenuScene": return MenuScene;
-                case "gameSceneBP": return GameScene;
-                case "gameSceneNEAT": return GameScene;
+                case "gameSceneBP": return () => ScenesBP.Companion(GameScene(), new Vector3(3, 1, 0), false);
+                case "gameSceneNEAT": return () => ScenesNEAT.BrainCompanion(GameScene(), new Vector3(-3, 1, 0), false);
+                case "observeSceneBP": return ScenesBP.ObserveScene;
+                case "observeSceneNEAT": return ScenesNEAT.ObserveScene;
+                case "observeSceneBoth": return ObserveSceneBoth;
+                case "trainingSceneNEAT(single)": return ScenesNEAT.SingleTraining;
+                case "trainingSceneNEAT(group)(Async)": return ScenesNEAT.GroupTraining;
                 case "hopfieldGrid": return HopfieldGrid;
-                default: return Empty;
+                default: throw new ArgumentException("No scene named " + name);
             }
         }
 
-        /// <summary> A scene whose own pieces are not built: floor and GameMaster only. </summary>
-        private static void Empty()
-        {
-            Prefabs.Arena();
-            Prefabs.GameMaster();
-        }
-
         /// <summary> The player against the rounds: shared by both game scenes. </summary>
-        private static void GameScene()
+        private static Canvas GameScene()
         {
             Prefabs.Arena();
             Canvas canvas = Prefabs.GameMaster();
             Prefabs.Player(new Vector3(0, 1, 0), canvas);
             Prefabs.Rounds(canvas, new Vector3(0, 0, 15));
+            Prefabs.CompanionUI(canvas);
+            return canvas;
+        }
+
+        /// <summary> Both companions against the rounds, with no player. </summary>
+        private static void ObserveSceneBoth()
+        {
+            Prefabs.Arena();
+            Canvas canvas = Prefabs.GameMaster();
+            Prefabs.Rounds(canvas, new Vector3(0, 0, 15));
+            Prefabs.CompanionUI(canvas);
+            ScenesBP.Companion(canvas, new Vector3(3, 1, 0), false);
+            ScenesNEAT.BrainCompanion(canvas, new Vector3(-3, 1, 0), false);
         }
 
         /// <summary>
