@@ -3,6 +3,7 @@
  * keeps the log, so tests drive the scenes the way the start command does.
  */
 using System.IO;
+using System;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -20,6 +21,15 @@ namespace Tests
             Engine.output = log;
             Project.Setup(seed);
             Engine.LoadScene(scene);
+        }
+
+        /// <summary> A scene of the test's own, built with the program's prefabs and settings. </summary>
+        public SceneRunner(Action build)
+        {
+            Engine.output = log;
+            Project.Setup(1);
+            Engine.RegisterScene("test", build);
+            Engine.LoadScene("test");
         }
 
         /// <summary> Runs frames on scripted events, in the start command's form (frame numbers are Time.frameCount's). </summary>
