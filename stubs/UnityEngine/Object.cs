@@ -71,7 +71,7 @@ namespace UnityEngine
     public class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool activeSelf = true;
+        internal bool m_ActiveSelf = true;
         /// <summary> Prefabs and Resources assets: kept outside the scene, sent no messages. </summary>
         internal bool isAsset;
         private Transform m_Transform;
@@ -91,10 +91,11 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return m_Transform; } }
+        public bool activeSelf { get { return m_ActiveSelf; } }
         public GameObject gameObject { get { return this; } }
         public bool activeInHierarchy
         {
-            get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+            get { return m_ActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
         internal bool InScene { get { return !isAsset && !destroyed; } }
 
@@ -186,9 +187,9 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
-            if (activeSelf == value) return;
+            if (m_ActiveSelf == value) return;
             bool was = activeInHierarchy;
-            activeSelf = value;
+            m_ActiveSelf = value;
             if (InScene && !Engine.loading && was != activeInHierarchy)
                 Engine.ActivationChanged(this, activeInHierarchy);
         }
@@ -386,7 +387,7 @@ namespace UnityEngine
             GameObject copy = new GameObject(original.name);
             copy.layer = original.layer;
             copy.tag = original.tag;
-            copy.activeSelf = original.activeSelf;
+            copy.m_ActiveSelf = original.m_ActiveSelf;
             map[original] = copy;
             map[original.transform] = copy.transform;
             if (parent != null) copy.transform.SetParent(parent, false);
