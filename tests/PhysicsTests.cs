@@ -14,9 +14,10 @@ namespace Tests
 {
     public class PhysicsTests
     {
-        /// <summary> An enemy aimed at the given target; in group training Enemy leaves its target to the caller. </summary>
+        /// <summary> An enemy aimed at the given target: in group training Enemy leaves its target to the caller. </summary>
         private static Enemy SpawnEnemy(Vector3 position, Transform target)
         {
+            Global.GroupTraining = true;
             GameObject root = (GameObject)Object.Instantiate(Prefabs.Enemy(EnemyTypes.Common, null), position, Quaternion.identity);
             Enemy enemy = root.GetComponentInChildren<Enemy>();
             enemy.Target = target;
@@ -26,7 +27,6 @@ namespace Tests
         [Fact]
         public void PlayerBulletHittingAnEnemyLowersItsHealth()
         {
-            Global.GroupTraining = true;
             Enemy enemy = null;
             new SceneRunner(() =>
             {
@@ -37,14 +37,12 @@ namespace Tests
                 bullet.Target = new Vector3(0, 1, 20);
                 enemy.Target = bullet.transform;
             }).Play(30);
-            Global.GroupTraining = false;
             Assert.Equal(75, enemy.health);
         }
 
         [Fact]
         public void EnemyMeleeHurtBoxCostsThePlayerHealthAndKnocksItBack()
         {
-            Global.GroupTraining = true;
             PlayerController player = null;
             new SceneRunner(() =>
             {
@@ -55,7 +53,6 @@ namespace Tests
                 enemy.melee.damage = 20;
                 enemy.melee.knockbackForce = new Vector2(2, 2);
             }).Play(20);
-            Global.GroupTraining = false;
             Assert.Equal(280, player.health);
             Assert.True(player.transform.position.z < -0.2f, "pushed away from the enemy: " + player.transform.position);
         }
@@ -105,7 +102,6 @@ namespace Tests
         [Fact]
         public void CompanionViewSeesTheEnemyInFrontAndNotTheOneBehind()
         {
-            Global.GroupTraining = true;
             CompanionView view = null;
             Enemy front = null, behind = null;
             new SceneRunner(() =>
@@ -118,7 +114,6 @@ namespace Tests
                 behind = SpawnEnemy(new Vector3(0, 0, -6), body.transform);
                 front.canMove = behind.canMove = false;
             }).Play(3);
-            Global.GroupTraining = false;
             Assert.Same(front, view.Closest);
             Assert.DoesNotContain(behind, view.seen);
         }
@@ -126,7 +121,6 @@ namespace Tests
         [Fact]
         public void GunLaserCastStopsOnTerrainOnly()
         {
-            Global.GroupTraining = true;
             PlayerController player = null;
             SceneRunner run = new SceneRunner(() =>
             {
@@ -135,7 +129,6 @@ namespace Tests
                 Build.Box(Build.Obj("FarWall", null, new Vector3(0, 1, 15), "Terrain"), new Vector3(10, 3, 1));
             });
             run.Play(1);
-            Global.GroupTraining = false;
             Gun gun = player.GetComponentInChildren<Gun>();
             typeof(Gun).GetMethod("PositionLaserHit", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(gun, new object[] { new Ray(new Vector3(0, 1, 0), Vector3.forward) });

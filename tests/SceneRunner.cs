@@ -18,6 +18,8 @@ namespace Tests
 
         public SceneRunner(string scene, int seed = 1)
         {
+            // A fresh player process starts outside group training.
+            pritatia.NEAT.Global.GroupTraining = false;
             Engine.output = log;
             Project.Setup(seed);
             Engine.LoadScene(scene);
@@ -26,6 +28,7 @@ namespace Tests
         /// <summary> A scene of the test's own, built with the program's prefabs and settings. </summary>
         public SceneRunner(Action build)
         {
+            pritatia.NEAT.Global.GroupTraining = false;
             Engine.output = log;
             Project.Setup(1);
             Engine.RegisterScene("test", build);

@@ -86,9 +86,13 @@ namespace Player
             Build.Obj("Target", null, new Vector3(0, 1.5f, 0)).AddComponent<PlaceTargetWithMouse>();
         }
 
-        /// <summary> The Hopfield network's grid: its first child is the cell that the rest are cloned from. </summary>
+        /// <summary>
+        /// The Hopfield network's grid: its first child is the cell that the rest are cloned from.
+        /// GameMaster's keys work here too, so "." wraps round from this last scene to the first.
+        /// </summary>
         private static void HopfieldGrid()
         {
+            Prefabs.GameMaster();
             GameObject grid = Build.Obj("Grid");
             GameObject cell = Build.Obj("Cell", grid.transform, new Vector3(-4.375f, 4.375f, 0));
             cell.AddComponent<GridCell>();

@@ -230,7 +230,7 @@ namespace pritatia.game
                 enemy.Target = stageCompanion.transform;
             }
 
-            spawnedEnemies.Add(enemyObj.GetComponent<Enemy>());
+            spawnedEnemies.Add(enemy);
             if (compSensory != null)
             {
                 compSensory.EnemyTransforms.Add(enemyObj.transform);
