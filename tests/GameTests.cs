@@ -2,15 +2,196 @@
  * The player program's scenes as the start command runs them: the menu, the Hopfield grid and the
  * sample controls.
  */
+using System.Linq;
 using pritatia.game;
+using pritatia.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
 {
     public class GameTests
     {
+        /// <summary>
+        /// gameSceneBP with the rounds held and the companion idle, so the player is alone with the
+        /// enemies a test places.
+        /// </summary>
+        private static SceneRunner PlayerAlone()
+        {
+            SceneRunner run = new SceneRunner("gameSceneBP");
+            SceneRunner.Find<RoundSystem>("RoundSystem").play = false;
+            SceneRunner.Find<Companion>("Companion").enabled = false;
+            return run;
+        }
+
+        /// <summary> One of the scene's enemy prefabs, standing still at a position. </summary>
+        private static Enemy PlaceEnemy(EnemyTypes type, Vector3 position)
+        {
+            GameObject prefab = Object.FindObjectOfType<EnemySpawner>().enemyPrefabs[(int)type];
+            Enemy enemy = ((GameObject)Object.Instantiate(prefab, position, Quaternion.identity)).GetComponentInChildren<Enemy>();
+            enemy.canMove = false;
+            return enemy;
+        }
+
+        [Fact]
+        public void PlayerMovesJumpsFromTheFloorSwapsWeaponsAndShootsEnemies()
+        {
+            SceneRunner run = PlayerAlone();
+            PlayerController player = SceneRunner.Find<PlayerController>("Player");
+            Enemy enemy = PlaceEnemy(EnemyTypes.Common, new Vector3(0, 0, 8));
+            run.Play(25, "1-25:Horizontal=1");
+            Assert.InRange(player.transform.position.x, 3.8f, 4.2f);
+
+            run.Play(10, "30:Space", "33:Space");
+            Assert.InRange(player.transform.position.y, 1.8f, 2.3f);
+
+            Gun gun = player.GetComponentInChildren<Gun>();
+            Sword sword = player.GetComponentInChildren<Sword>();
+            run.Play(3, "36:Tab");
+            Assert.True(sword.Armed && !gun.Armed);
+            run.Play(3, "39:Tab");
+            Assert.True(gun.Armed && !sword.Armed);
+
+            run.Play(60, "50:Horizontal=-1", "60-70:Mouse0");
+            Assert.True(enemy.health < 100, "enemy health " + enemy.health);
+            Assert.Equal(0, (100 - enemy.health) % 25);
+        }
+
+        [Fact]
+        public void SlashKnocksAnEnemyBackOncePerSlash()
+        {
+            SceneRunner run = PlayerAlone();
+            Enemy enemy = PlaceEnemy(EnemyTypes.Common, new Vector3(0, 0, 2.2f));
+            run.Play(5, "2:Tab");
+            float before = enemy.transform.position.z;
+            run.Play(30, "6:Mouse0");
+            Assert.Equal(75, enemy.health);
+            Assert.True(enemy.transform.position.z > before + 1f, "knocked from " + before + " to " + enemy.transform.position.z);
+        }
+
+        [Fact]
+        public void MeleeBlowsAndFireballsCostHealthWithKnockbackAndStunAndTheBarFollows()
+        {
+            SceneRunner run = PlayerAlone();
+            PlayerController player = SceneRunner.Find<PlayerController>("Player");
+            Enemy brute = PlaceEnemy(EnemyTypes.Common, new Vector3(0, 0, 1.8f));
+            brute.melee.damage = 20;
+            brute.melee.knockbackForce = new Vector2(2, 2);
+            run.Play(10);
+            Assert.Equal(280, player.health);
+            Assert.True(GameObject.Find("Stunned") != null, "stunned while the blow lasts");
+            Assert.True(player.transform.position.z < -0.2f);
+            Object.Destroy(brute.transform.parent.gameObject);
+            run.Play(60);
+            Assert.Equal(280, (int)SceneRunner.Find<Slider>("PlayerHealth").value);
+            Assert.Null(GameObject.Find("Stunned"));
+
+            Enemy wizard = PlaceEnemy(EnemyTypes.Wizard, player.transform.position + new Vector3(6, -1, 0));
+            wizard.ranged.damage = 15;
+            wizard.ranged.knockbackForce = new Vector2(1, 1);
+            run.Play(150);
+            Assert.Equal(265, player.health);
+        }
+
+        [Fact]
+        public void PlayerDeathReloadsTheGameScene()
+        {
+            SceneRunner run = PlayerAlone();
+            SceneRunner.Find<PlayerController>("Player").health = 0;
+            run.Play(2);
+            Assert.Contains("[1] Loading scene 1 gameSceneBP", run.Log);
+        }
+
+        [Fact]
+        public void RoundsSpawnEnemiesAdvanceWavesAndRoundsAndHealBetweenRounds()
+        {
+            SceneRunner run = new SceneRunner("gameSceneBP");
+            SceneRunner.Find<Companion>("Companion").enabled = false;
+            PlayerController player = SceneRunner.Find<PlayerController>("Player");
+            Text banner = SceneRunner.Find<Text>("RoundText");
+            run.Play(2);
+            Assert.Equal("ROUND 1 - WAVE 1", banner.text);
+            System.Collections.Generic.HashSet<string> seen = new System.Collections.Generic.HashSet<string>();
+            int frames = 0, healedTo = 0;
+            while (banner.text != "ROUND 2 - WAVE 1" && frames < 6000)
+            {
+                foreach (Enemy enemy in Object.FindObjectsOfType<Enemy>())
+                {
+                    Assert.Equal(enemy.EnemyType.ToString(), enemy.transform.parent.name);
+                    if (enemy.health > 0) enemy.health = 0;
+                }
+                if (seen.Add(banner.text) && banner.text == "ROUND - 1COMPLETED!") healedTo = player.health;
+                player.health = 100;
+                run.Play(1);
+                frames++;
+            }
+            Assert.Contains("ROUND 1 - WAVE 3", seen);
+            Assert.Contains("WAVE COMPLETED!", seen);
+            Assert.Contains("NEXT WAVE IN: 3", seen);
+            Assert.Contains("ROUND - 1COMPLETED!", seen);
+            Assert.Contains("NEXT ROUND IN: 1", seen);
+            Assert.Equal("ROUND 2 - WAVE 1", banner.text);
+            Assert.Equal(150, healedTo);
+        }
+
+        [Fact]
+        public void SlainEnemiesTurnDeadLeaveACloudAndAreDestroyed()
+        {
+            SceneRunner run = PlayerAlone();
+            Enemy enemy = PlaceEnemy(EnemyTypes.Heavy, new Vector3(0, 0, 10));
+            run.Play(1);
+            enemy.health = 0;
+            run.Play(2);
+            Assert.Equal(LayerMask.NameToLayer("Enemy_DEAD"), enemy.transform.parent.gameObject.layer);
+            int clouds = 0;
+            for (int i = 0; i < 160 && enemy != null; i++)
+            {
+                run.Play(1);
+                clouds += Object.FindObjectsOfType<DeathCloud>().Length;
+            }
+            Assert.True(enemy == null, "destroyed three seconds after death");
+            Assert.True(clouds > 0, "a death cloud was left");
+        }
+
+        [Fact]
+        public void SpeedBoostKeysStartAndEndABoost()
+        {
+            SceneRunner run = PlayerAlone();
+            SpeedBoost boost = PlaceEnemy(EnemyTypes.Common, new Vector3(0, 0, 10)).GetComponentInChildren<SpeedBoost>();
+            run.Play(3, "2:Alpha6");
+            Assert.InRange(boost.Boost, 9f, 10f);
+            run.Play(2, "4:Alpha5");
+            Assert.Equal(0f, boost.Boost);
+        }
+
+        [Fact]
+        public void GameMasterKeysPauseReloadStepThroughScenesOpenTheMenuAndHideTheUI()
+        {
+            SceneRunner run = new SceneRunner("gameSceneBP");
+            SceneRunner.Find<RoundSystem>("RoundSystem").play = false;
+            run.Play(2, "2:P");
+            Assert.Equal(0f, Time.timeScale);
+            run.Play(1, "3:P");
+            Assert.Equal(1f, Time.timeScale);
+            run.Play(2, "4:Z");
+            Assert.False(SceneRunner.Find<Text>("RoundText").enabled);
+            run.Play(2, "6:Z");
+            Assert.True(SceneRunner.Find<Text>("RoundText").enabled);
+            run.Play(2, "8:LeftShift", "8:R");
+            Assert.Contains("[8] Loading scene 1 gameSceneBP", run.Log);
+            run.Play(2, "10:Period");
+            Assert.Contains("[10] Loading scene 2 gameSceneNEAT", run.Log);
+            run.Play(2, "12:Comma");
+            Assert.Contains("[12] Loading scene 1 gameSceneBP", run.Log);
+            run.Play(2, "14:Escape");
+            Assert.Contains("[14] Loading scene 0 MenuScene", run.Log);
+
+            run = new SceneRunner("hopfieldGrid").Play(2, "2:Period");
+            Assert.Contains("[2] Loading scene 0 MenuScene", run.Log);
+        }
+
         [Fact]
         public void MenuCreatesItsUIAndEventSystemAndItsItemsLoadScenesAndLogAddresses()
         {
@@ -28,12 +209,12 @@ namespace Tests
         public void LevelResetReloadsAndCameraSwitchCyclesAndNamesTheActiveCamera()
         {
             SceneRunner run = new SceneRunner("MenuScene").Play(1);
-            Assert.Equal("MainCamera", SceneRunner.Find<UnityEngine.UI.Text>("CameraName").text);
+            Assert.Equal("MainCamera", SceneRunner.Find<Text>("CameraName").text);
             run.Play(3, "2:click=NextCamera", "3:click=NextCamera", "4:click=NextCamera");
-            Assert.Equal("MainCamera", SceneRunner.Find<UnityEngine.UI.Text>("CameraName").text);
+            Assert.Equal("MainCamera", SceneRunner.Find<Text>("CameraName").text);
             Assert.True(GameObject.Find("MainCamera").activeSelf);
             run.Play(1, "5:click=NextCamera");
-            Assert.Equal("TopCamera", SceneRunner.Find<UnityEngine.UI.Text>("CameraName").text);
+            Assert.Equal("TopCamera", SceneRunner.Find<Text>("CameraName").text);
             Assert.Null(GameObject.Find("MainCamera"));
             run.Play(2, "6:click=LevelReset");
             Assert.Contains("[7] Loading scene 0 MenuScene", run.Log);

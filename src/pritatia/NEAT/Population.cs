@@ -480,7 +480,7 @@ namespace pritatia.NEAT
                 {
                     // With a single species, its champion's quota also takes the second half.
                     sortedSpecies[0].Organisms[0].ChampionOffspring += Global.PopulationSize - eliteCounter;
-                    sortedSpecies[0].ExpectedOffspring = Global.PopulationSize - eliteCounter;
+                    sortedSpecies[0].ExpectedOffspring += Global.PopulationSize - eliteCounter;
                 }
             }
             else if (Global.StolenChildren > 0)
