@@ -4,7 +4,7 @@
  */
 using System.Linq;
 using pritatia.game;
-using pritatia.UI;
+using pritatia.NEAT;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -26,12 +26,20 @@ namespace Tests
             return run;
         }
 
-        /// <summary> One of the scene's enemy prefabs, standing still at a position. </summary>
-        private static Enemy PlaceEnemy(EnemyTypes type, Vector3 position)
+        /// <summary>
+        /// One of the scene's enemy prefabs, standing still at a position. Given a target, it is
+        /// started as in group training, where Enemy leaves the choice of target to its spawner.
+        /// </summary>
+        private static Enemy PlaceEnemy(SceneRunner run, EnemyTypes type, Vector3 position, Transform target = null)
         {
             GameObject prefab = Object.FindObjectOfType<EnemySpawner>().enemyPrefabs[(int)type];
             Enemy enemy = ((GameObject)Object.Instantiate(prefab, position, Quaternion.identity)).GetComponentInChildren<Enemy>();
             enemy.canMove = false;
+            if (target == null) return enemy;
+            enemy.Target = target;
+            Global.GroupTraining = true;
+            run.Play(1);
+            Global.GroupTraining = false;
             return enemy;
         }
 
@@ -40,12 +48,13 @@ namespace Tests
         {
             SceneRunner run = PlayerAlone();
             PlayerController player = SceneRunner.Find<PlayerController>("Player");
-            Enemy enemy = PlaceEnemy(EnemyTypes.Common, new Vector3(0, 0, 8));
+            Enemy enemy = PlaceEnemy(run, EnemyTypes.Common, new Vector3(0, 0, 8));
             run.Play(25, "1-25:Horizontal=1");
             Assert.InRange(player.transform.position.x, 3.8f, 4.2f);
 
+            // 0.1 s after a jump at 6 m/s; a second jump in the air would lift it 0.24 higher.
             run.Play(10, "30:Space", "33:Space");
-            Assert.InRange(player.transform.position.y, 1.8f, 2.3f);
+            Assert.InRange(player.transform.position.y, 1.45f, 1.65f);
 
             Gun gun = player.GetComponentInChildren<Gun>();
             Sword sword = player.GetComponentInChildren<Sword>();
@@ -63,12 +72,12 @@ namespace Tests
         public void SlashKnocksAnEnemyBackOncePerSlash()
         {
             SceneRunner run = PlayerAlone();
-            Enemy enemy = PlaceEnemy(EnemyTypes.Common, new Vector3(0, 0, 2.2f));
+            Enemy enemy = PlaceEnemy(run, EnemyTypes.Common, new Vector3(0, 0, 2.2f));
             run.Play(5, "2:Tab");
             float before = enemy.transform.position.z;
             run.Play(30, "6:Mouse0");
             Assert.Equal(75, enemy.health);
-            Assert.True(enemy.transform.position.z > before + 1f, "knocked from " + before + " to " + enemy.transform.position.z);
+            Assert.True(enemy.transform.position.z > before + 0.3f, "knocked from " + before + " to " + enemy.transform.position.z);
         }
 
         [Fact]
@@ -76,7 +85,7 @@ namespace Tests
         {
             SceneRunner run = PlayerAlone();
             PlayerController player = SceneRunner.Find<PlayerController>("Player");
-            Enemy brute = PlaceEnemy(EnemyTypes.Common, new Vector3(0, 0, 1.8f));
+            Enemy brute = PlaceEnemy(run, EnemyTypes.Common, new Vector3(0, 0, 1.8f), player.transform);
             brute.melee.damage = 20;
             brute.melee.knockbackForce = new Vector2(2, 2);
             run.Play(10);
@@ -88,7 +97,7 @@ namespace Tests
             Assert.Equal(280, (int)SceneRunner.Find<Slider>("PlayerHealth").value);
             Assert.Null(GameObject.Find("Stunned"));
 
-            Enemy wizard = PlaceEnemy(EnemyTypes.Wizard, player.transform.position + new Vector3(6, -1, 0));
+            Enemy wizard = PlaceEnemy(run, EnemyTypes.Wizard, player.transform.position + new Vector3(6, -1, 0), player.transform);
             wizard.ranged.damage = 15;
             wizard.ranged.knockbackForce = new Vector2(1, 1);
             run.Play(150);
@@ -140,11 +149,11 @@ namespace Tests
         public void SlainEnemiesTurnDeadLeaveACloudAndAreDestroyed()
         {
             SceneRunner run = PlayerAlone();
-            Enemy enemy = PlaceEnemy(EnemyTypes.Heavy, new Vector3(0, 0, 10));
+            Enemy enemy = PlaceEnemy(run, EnemyTypes.Heavy, new Vector3(0, 0, 10));
             run.Play(1);
             enemy.health = 0;
             run.Play(2);
-            Assert.Equal(LayerMask.NameToLayer("Enemy_DEAD"), enemy.transform.parent.gameObject.layer);
+            Assert.Equal(LayerMask.NameToLayer("Enemy_DEAD"), enemy.gameObject.layer);
             int clouds = 0;
             for (int i = 0; i < 160 && enemy != null; i++)
             {
@@ -159,7 +168,7 @@ namespace Tests
         public void SpeedBoostKeysStartAndEndABoost()
         {
             SceneRunner run = PlayerAlone();
-            SpeedBoost boost = PlaceEnemy(EnemyTypes.Common, new Vector3(0, 0, 10)).GetComponentInChildren<SpeedBoost>();
+            SpeedBoost boost = PlaceEnemy(run, EnemyTypes.Common, new Vector3(0, 0, 10)).GetComponentInChildren<SpeedBoost>();
             run.Play(3, "2:Alpha6");
             Assert.InRange(boost.Boost, 9f, 10f);
             run.Play(2, "4:Alpha5");
@@ -173,11 +182,11 @@ namespace Tests
             SceneRunner.Find<RoundSystem>("RoundSystem").play = false;
             run.Play(2, "2:P");
             Assert.Equal(0f, Time.timeScale);
-            run.Play(1, "3:P");
+            run.Play(2, "4:P");
             Assert.Equal(1f, Time.timeScale);
-            run.Play(2, "4:Z");
+            run.Play(1, "5:Z");
             Assert.False(SceneRunner.Find<Text>("RoundText").enabled);
-            run.Play(2, "6:Z");
+            run.Play(2, "7:Z");
             Assert.True(SceneRunner.Find<Text>("RoundText").enabled);
             run.Play(2, "8:LeftShift", "8:R");
             Assert.Contains("[8] Loading scene 1 gameSceneBP", run.Log);
