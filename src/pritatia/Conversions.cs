@@ -150,7 +150,7 @@ namespace pritatia
             else if (degrees < -thresh)
             {
                 float remainder = degrees + thresh;
-                retVal = remainder;
+                retVal = thresh + remainder;
             }
             return retVal;
         }
