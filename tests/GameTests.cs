@@ -23,18 +23,25 @@ namespace Tests
             SceneRunner run = new SceneRunner("gameSceneBP");
             SceneRunner.Find<RoundSystem>("RoundSystem").play = false;
             SceneRunner.Find<Companion>("Companion").enabled = false;
-            return run;
+            return run.Play(1);
         }
 
         /// <summary>
         /// One of the scene's enemy prefabs, standing still at a position. Given a target, it is
         /// started as in group training, where Enemy leaves the choice of target to its spawner.
         /// </summary>
-        private static Enemy PlaceEnemy(SceneRunner run, EnemyTypes type, Vector3 position, Transform target = null)
+        private static Enemy PlaceEnemy(SceneRunner run, EnemyTypes type, Vector3 position, Transform target = null, int damage = 0, Vector2 knockback = default(Vector2))
         {
             GameObject prefab = Object.FindObjectOfType<EnemySpawner>().enemyPrefabs[(int)type];
             Enemy enemy = ((GameObject)Object.Instantiate(prefab, position, Quaternion.identity)).GetComponentInChildren<Enemy>();
             enemy.canMove = false;
+            enemy.melee.damage = damage;
+            enemy.melee.knockbackForce = knockback;
+            if (enemy.ranged != null)
+            {
+                enemy.ranged.damage = damage;
+                enemy.ranged.knockbackForce = knockback;
+            }
             if (target == null) return enemy;
             enemy.Target = target;
             Global.GroupTraining = true;
@@ -48,22 +55,22 @@ namespace Tests
         {
             SceneRunner run = PlayerAlone();
             PlayerController player = SceneRunner.Find<PlayerController>("Player");
-            Enemy enemy = PlaceEnemy(run, EnemyTypes.Common, new Vector3(0, 0, 8));
-            run.Play(25, "1-25:Horizontal=1");
-            Assert.InRange(player.transform.position.x, 3.8f, 4.2f);
+            Enemy enemy = PlaceEnemy(run, EnemyTypes.Common, new Vector3(-4, 0, 8));
+            run.Play(25, "2-26:Horizontal=-1");
+            Assert.InRange(player.transform.position.x, -4.2f, -3.8f);
 
             // 0.1 s after a jump at 6 m/s; a second jump in the air would lift it 0.24 higher.
-            run.Play(10, "30:Space", "33:Space");
+            run.Play(10, "31:Space", "34:Space");
             Assert.InRange(player.transform.position.y, 1.45f, 1.65f);
 
             Gun gun = player.GetComponentInChildren<Gun>();
             Sword sword = player.GetComponentInChildren<Sword>();
-            run.Play(3, "36:Tab");
+            run.Play(3, "37:Tab");
             Assert.True(sword.Armed && !gun.Armed);
-            run.Play(3, "39:Tab");
+            run.Play(3, "40:Tab");
             Assert.True(gun.Armed && !sword.Armed);
 
-            run.Play(60, "50:Horizontal=-1", "60-70:Mouse0");
+            run.Play(80, "101-111:Mouse0");
             Assert.True(enemy.health < 100, "enemy health " + enemy.health);
             Assert.Equal(0, (100 - enemy.health) % 25);
         }
@@ -75,7 +82,7 @@ namespace Tests
             Enemy enemy = PlaceEnemy(run, EnemyTypes.Common, new Vector3(0, 0, 2.2f));
             run.Play(5, "2:Tab");
             float before = enemy.transform.position.z;
-            run.Play(30, "6:Mouse0");
+            run.Play(30, "7:Mouse0");
             Assert.Equal(75, enemy.health);
             Assert.True(enemy.transform.position.z > before + 0.3f, "knocked from " + before + " to " + enemy.transform.position.z);
         }
@@ -85,9 +92,7 @@ namespace Tests
         {
             SceneRunner run = PlayerAlone();
             PlayerController player = SceneRunner.Find<PlayerController>("Player");
-            Enemy brute = PlaceEnemy(run, EnemyTypes.Common, new Vector3(0, 0, 1.8f), player.transform);
-            brute.melee.damage = 20;
-            brute.melee.knockbackForce = new Vector2(2, 2);
+            Enemy brute = PlaceEnemy(run, EnemyTypes.Common, new Vector3(0, 0, 1.8f), player.transform, 20, new Vector2(2, 2));
             run.Play(10);
             Assert.Equal(280, player.health);
             Assert.True(GameObject.Find("Stunned") != null, "stunned while the blow lasts");
@@ -97,9 +102,7 @@ namespace Tests
             Assert.Equal(280, (int)SceneRunner.Find<Slider>("PlayerHealth").value);
             Assert.Null(GameObject.Find("Stunned"));
 
-            Enemy wizard = PlaceEnemy(run, EnemyTypes.Wizard, player.transform.position + new Vector3(6, -1, 0), player.transform);
-            wizard.ranged.damage = 15;
-            wizard.ranged.knockbackForce = new Vector2(1, 1);
+            PlaceEnemy(run, EnemyTypes.Wizard, player.transform.position + new Vector3(0, -1, 6), player.transform, 15, new Vector2(1, 1));
             run.Play(150);
             Assert.Equal(265, player.health);
         }
@@ -110,7 +113,7 @@ namespace Tests
             SceneRunner run = PlayerAlone();
             SceneRunner.Find<PlayerController>("Player").health = 0;
             run.Play(2);
-            Assert.Contains("[1] Loading scene 1 gameSceneBP", run.Log);
+            Assert.Contains("[2] Loading scene 1 gameSceneBP", run.Log);
         }
 
         [Fact]
@@ -171,7 +174,7 @@ namespace Tests
             SpeedBoost boost = PlaceEnemy(run, EnemyTypes.Common, new Vector3(0, 0, 10)).GetComponentInChildren<SpeedBoost>();
             run.Play(3, "2:Alpha6");
             Assert.InRange(boost.Boost, 9f, 10f);
-            run.Play(2, "4:Alpha5");
+            run.Play(2, "5:Alpha5");
             Assert.Equal(0f, boost.Boost);
         }
 
