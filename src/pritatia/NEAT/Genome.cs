@@ -1880,7 +1880,7 @@ namespace pritatia.NEAT
                     // The step is RandNeg() times RandFloat(0, 1) times _power; ramp stays 1 here.
                     float randDouble = Global.RandNeg() * Global.RandFloat(0, 1) * _power * ramp;
 
-                    if (_m == Mutator.LinkWeight)
+                    if (_m == Mutator.Gaussian)
                     {
                         float span = Global.RandFloat(0, 1);
                         if (span > perturb_chance)

@@ -86,7 +86,6 @@ namespace pritatia.game
             }
             else
             {
-                Global.SaveEnabled = this.saveOrganisms;
                 buttonUIparent = GameObject.Find("ButtonUI");
                 controller.Initialise(buttonUIparent, this);
                 mLine = Lines.CreateLine(Vector3.zero, Vector3.zero, Color.cyan, 0.75f, 0.2f);
@@ -107,7 +106,7 @@ namespace pritatia.game
                 data = new CompanionData(this, FindObjectOfType<RoundSystem>(), false);
             }
             gun.CompanionData = this.data;
-            if (ProjectGlobals.organismName != string.Empty)
+            if (!string.IsNullOrEmpty(ProjectGlobals.organismName))
             {
                 this.brainName = ProjectGlobals.organismName;
             }
@@ -129,6 +128,7 @@ namespace pritatia.game
                 else
                 {
                     trainer = new TrainCompanion(this, ref neatOut, writeAnalytics, null);
+                    Global.SaveEnabled = this.saveOrganisms;
                 }
             }
             else if (brain != null && useBrain)
