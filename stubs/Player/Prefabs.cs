@@ -17,15 +17,15 @@ namespace Player
     {
         public const float ArenaHalf = 25f;
 
-        /// <summary> A 50 by 50 floor with its top at y = 0, walled on four sides. </summary>
-        public static GameObject Arena()
+        /// <summary> A 50 by 50 floor with its top at y = 0, walled on four sides (under parent when given). </summary>
+        public static GameObject Arena(Transform parent = null)
         {
-            GameObject floor = Build.Obj("Floor", null, new Vector3(0, -0.5f, 0), "Terrain_FLOOR");
+            GameObject floor = Build.Obj("Floor", parent, new Vector3(0, -0.5f, 0), "Terrain_FLOOR");
             Build.Box(floor, new Vector3(ArenaHalf * 2, 1, ArenaHalf * 2));
             Vector3[] walls = { new Vector3(ArenaHalf, 1.5f, 0), new Vector3(-ArenaHalf, 1.5f, 0), new Vector3(0, 1.5f, ArenaHalf), new Vector3(0, 1.5f, -ArenaHalf) };
             for (int i = 0; i < walls.Length; i++)
             {
-                GameObject wall = Build.Obj("Wall" + i, null, walls[i], "Terrain");
+                GameObject wall = Build.Obj("Wall" + i, parent, walls[i], "Terrain");
                 Build.Box(wall, i < 2 ? new Vector3(1, 3, ArenaHalf * 2) : new Vector3(ArenaHalf * 2, 3, 1));
             }
             return floor;

@@ -1,0 +1,123 @@
+/*
+ * Tests of the NEAT companion's jobs through the scenes as the player program builds them: single
+ * training, group training and a shipped brain played in observeSceneNEAT; then the weight
+ * mutation that every offspring rests on. Files are written under a fresh temporary folder.
+ */
+using System;
+using System.IO;
+using System.Linq;
+using pritatia.game;
+using pritatia.NEAT;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class NEATCompanionTests : IDisposable
+    {
+        private readonly string home = Directory.GetCurrentDirectory();
+        private readonly string temp = Path.Combine(Path.GetTempPath(), "neat-" + Guid.NewGuid().ToString("N"));
+
+        public NEATCompanionTests()
+        {
+            Directory.CreateDirectory(temp);
+            Directory.SetCurrentDirectory(temp);
+            Global.GroupTraining = false;
+            ProjectGlobals.organismName = null;
+        }
+
+        public void Dispose()
+        {
+            Directory.SetCurrentDirectory(home);
+            Directory.Delete(temp, true);
+        }
+
+        private string[] Files(string folder, string pattern)
+        {
+            return Directory.Exists(folder) ? Directory.GetFiles(folder, pattern) : new string[0];
+        }
+
+        [Fact]
+        public void SingleTrainingScoresEachOrganismThenBreedsAndSaves()
+        {
+            SceneRunner run = new SceneRunner("trainingSceneNEAT(single)").Play(10, "10:N");
+            Assert.Contains("Species org count: 20", run.Log);
+            Assert.Contains("Overall Fitness of Organism: 0 is", run.Log);
+            Assert.Equal(2, SceneRunner.Find<TrainingDrill>("TrainingDrill").GetComponentsInChildren<Enemy>().Count(e => e.health == 25));
+
+            run.Play(5);
+            Assert.StartsWith("Generation: 0\nOrganism: 1\nFitness: ", SceneRunner.Find<UnityEngine.UI.Text>("CurOrganismText").text);
+            for (int i = 0; i < 19; i++) run.Play(2, (Time.frameCount + 2) + ":N");
+            Assert.Contains("GEN: 0 Highest Fit: ", run.Log);
+            Assert.Contains("Generation: 1New population size: 20", run.Log);
+
+            string analytics = File.ReadAllText(Files("Assets/NEATAnalytics", "Session 28_3 Analytics*.txt").Single());
+            Assert.Contains("Generation: 0 Organism: 19 ---", analytics);
+            Assert.Contains("Generation: 0 over.", analytics);
+            Assert.Single(Files("Assets/StreamingAssets", "Gen 0*.organism"));
+            Assert.Single(Files("Assets/StreamingAssets", "Gen 0*.population"));
+        }
+
+        [Fact]
+        public void GroupTrainingHandsOutOrganismsAsCompanionsDie()
+        {
+            SceneRunner run = new SceneRunner("trainingSceneNEAT(group)(Async)").Play(5);
+            CompanionNEAT[] companions = UnityEngine.Object.FindObjectsOfType<CompanionNEAT>();
+            Assert.Equal(4, companions.Length);
+
+            foreach (CompanionNEAT companion in companions) companion.health = 0;
+            run.Play(2);
+            Assert.Contains("Organisms Evaluated: 4/20", SceneRunner.Find<UnityEngine.UI.Text>("GroupTrainingText").text);
+            for (int i = 0; i < 10 && !run.Log.Contains("GEN: 0"); i++)
+            {
+                foreach (CompanionNEAT companion in companions) companion.health = 0;
+                run.Play(2);
+            }
+            Assert.Contains("Overall Fitness of Organism: 19 is", run.Log);
+            Assert.Contains("GEN: 0 Highest Fitness: ", run.Log);
+            run.Play(1);
+            Assert.StartsWith("Generation: 1\n", SceneRunner.Find<UnityEngine.UI.Text>("GroupTrainingText").text);
+            Assert.Single(Files("Assets/StreamingAssets", "Gen 0*.organism"));
+            Assert.Single(Files("Assets/StreamingAssets", "Gen 0*.population"));
+
+            Engine.Quit();
+            Assert.Contains("Group Training time: ", run.Log);
+            Assert.Contains("Group Training time: ", File.ReadAllText(Files("Assets/NEATAnalytics", "Session 34 Analytics*.txt").Single()));
+        }
+
+        [Fact]
+        public void ObservedBrainFightsAndIsScoredAtEachDeath()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "Assets/StreamingAssets/" + Player.ScenesNEAT.Brain))) root = Path.GetDirectoryName(root.TrimEnd('/'));
+            Directory.CreateDirectory("Assets/StreamingAssets");
+            File.Copy(Path.Combine(root, "Assets/StreamingAssets/" + Player.ScenesNEAT.Brain), "Assets/StreamingAssets/" + Player.ScenesNEAT.Brain);
+
+            SceneRunner run = new SceneRunner("observeSceneNEAT");
+            CompanionNEAT companion = SceneRunner.Find<CompanionNEAT>("CompanionNEAT");
+            for (int i = 0; i < 30 && (companion.Data == null || companion.Data.Hits == 0); i++) run.Play(50);
+            Assert.True(companion.Data.DamageDealt > 0);
+            run.Play(2, (Time.frameCount + 1) + ":Alpha1");
+            Assert.Contains("Current Fitness: ", run.Log);
+
+            companion.health = 0;
+            run.Play(1);
+            Assert.Contains("Overall Fitness of Organism: 0 is", run.Log);
+            Assert.Equal(0f, companion.timeAlive);
+            Engine.Quit();
+            string analytics = File.ReadAllText(Files("Assets/NEATAnalytics/Organism Analysis", Player.ScenesNEAT.Brain + "_Analytics*.txt").Single());
+            Assert.Contains("Generation: 0 Organism: 0 ---", analytics);
+            Assert.Contains("Organism Averages over 1 iterations", analytics);
+        }
+
+        [Fact]
+        public void GaussianMutationChangesOffspringWeights()
+        {
+            Global.Initialise();
+            Genome genome = new Genome(3, 2, 0, GenomeType.NoHidden);
+            float[] before = genome.Genes.Select(g => g.GeneLink.Weight).ToArray();
+            genome.MutateWeights(Global.WeightMutationPower, 1f, Mutator.Gaussian);
+            Assert.NotEqual(before, genome.Genes.Select(g => g.GeneLink.Weight).ToArray());
+        }
+    }
+}
