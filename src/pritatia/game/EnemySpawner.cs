@@ -121,7 +121,7 @@ namespace pritatia.game
                         spawnedEnemies.RemoveAt(i);
                         if (compSensory != null)
                         {
-                            compSensory.EnemyTransforms.Remove(enemy.gameObject.transform);
+                            compSensory.EnemyTransforms.Remove(enemy.transform.parent);
                         }
                     }
                 }
