@@ -53,10 +53,14 @@ namespace Tests
             Assert.InRange(companion.enemyDir, bearing - 0.05f, bearing + 0.05f);
             Assert.NotEqual(0f, companion.transform.eulerAngles.y);
             Assert.NotEqual(new Vector3(3, 1, 0), companion.transform.position);
-            Assert.True(companion.Data.Hits > 0 && companion.Data.Misses > 0 && companion.Data.DamageDealt > 0 && companion.Data.CommonKilled > 0);
+            // Which enemies come, and so when the first falls, is random: fight on until one does.
+            pritatia.NEAT.CompanionData data = companion.Data;
+            while (data.CommonKilled + data.HeavyKilled + data.WizardKilled == 0 && Time.frameCount < 3000) run.Play(10);
+            Assert.True(data.Hits > 0 && data.Misses > 0 && data.DamageDealt > 0 && data.CommonKilled + data.HeavyKilled + data.WizardKilled > 0);
 
             companion.health = 0;
-            run.Play(1, "301:T", "301:LeftShift", "301:S");
+            int next = Time.frameCount + 1;
+            run.Play(1, next + ":T", next + ":LeftShift", next + ":S");
             Assert.Equal(300, companion.health);
             Assert.InRange(Vector3.Distance(new Vector3(3, 1, 0), companion.transform.position), 0f, 0.5f);
             Assert.Contains("Pattern with input -1 has yielded an activation of: 1 for output node: 1", run.Log);
