@@ -47,7 +47,7 @@ namespace Tests
             // It has turned from its start facing (yaw 0) to the enemy its view finds closest, now
             // ahead (bearing 0.5), and enemyDir reads that bearing; it moved and shot at enemies.
             Vector3 enemy = companion.GetComponentInChildren<CompanionView>().Closest.transform.parent.position;
-            Vector3 local = companion.transform.InverseTransformPoint(enemy);
+            Vector3 local = Quaternion.Inverse(companion.transform.rotation) * (enemy - companion.transform.position);
             float bearing = Mathf.Atan2(local.z, local.x) * Mathf.Rad2Deg / 180f;
             Assert.InRange(bearing, 0.45f, 0.55f);
             Assert.InRange(companion.enemyDir, bearing - 0.05f, bearing + 0.05f);

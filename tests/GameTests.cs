@@ -35,13 +35,7 @@ namespace Tests
             GameObject prefab = Object.FindObjectOfType<EnemySpawner>().enemyPrefabs[(int)type];
             Enemy enemy = ((GameObject)Object.Instantiate(prefab, position, Quaternion.identity)).GetComponentInChildren<Enemy>();
             enemy.canMove = false;
-            enemy.melee.damage = damage;
-            enemy.melee.knockbackForce = knockback;
-            if (enemy.ranged != null)
-            {
-                enemy.ranged.damage = damage;
-                enemy.ranged.knockbackForce = knockback;
-            }
+            enemy.Initialise(new EnemyData(type, 100, 25, 2f, 0, 0, false, damage, damage, knockback, knockback, 5f));
             if (target == null) return enemy;
             enemy.Target = target;
             Global.GroupTraining = true;

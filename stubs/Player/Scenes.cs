@@ -18,10 +18,10 @@ namespace Player
             switch (name)
             {
                 case "MenuScene": return MenuScene;
-                case "gameSceneBP": return () => ScenesBP.Companion(GameScene(), new Vector3(3, 1, 0), false);
-                case "gameSceneNEAT": return () => ScenesNEAT.BrainCompanion(GameScene(), new Vector3(-3, 1, 0), false);
-                case "observeSceneBP": return ScenesBP.ObserveScene;
-                case "observeSceneNEAT": return ScenesNEAT.ObserveScene;
+                case "gameSceneBP": return () => ScenesBP.Companion(Fight(true), new Vector3(3, 1, 0), false);
+                case "gameSceneNEAT": return () => ScenesNEAT.BrainCompanion(Fight(true), new Vector3(-3, 1, 0), false);
+                case "observeSceneBP": return () => ScenesBP.Companion(Fight(false), new Vector3(0, 1, 0), true);
+                case "observeSceneNEAT": return () => ScenesNEAT.BrainCompanion(Fight(false), new Vector3(0, 1, 0), true);
                 case "observeSceneBoth": return ObserveSceneBoth;
                 case "trainingSceneNEAT(single)": return ScenesNEAT.SingleTraining;
                 case "trainingSceneNEAT(group)(Async)": return ScenesNEAT.GroupTraining;
@@ -30,12 +30,16 @@ namespace Player
             }
         }
 
-        /// <summary> The player against the rounds: shared by both game scenes. </summary>
-        private static Canvas GameScene()
+        /// <summary>
+        /// The rounds on the floor, with GameMaster, the canvas and the companions' on-screen
+        /// controls, and the player when asked: the game, observation and single training scenes
+        /// add their companions to it.
+        /// </summary>
+        public static Canvas Fight(bool player)
         {
             Prefabs.Arena();
             Canvas canvas = Prefabs.GameMaster();
-            Prefabs.Player(new Vector3(0, 1, 0), canvas);
+            if (player) Prefabs.Player(new Vector3(0, 1, 0), canvas);
             Prefabs.Rounds(canvas, new Vector3(0, 0, 15));
             Prefabs.CompanionUI(canvas);
             return canvas;
@@ -44,10 +48,7 @@ namespace Player
         /// <summary> Both companions against the rounds, with no player. </summary>
         private static void ObserveSceneBoth()
         {
-            Prefabs.Arena();
-            Canvas canvas = Prefabs.GameMaster();
-            Prefabs.Rounds(canvas, new Vector3(0, 0, 15));
-            Prefabs.CompanionUI(canvas);
+            Canvas canvas = Fight(false);
             ScenesBP.Companion(canvas, new Vector3(3, 1, 0), false);
             ScenesNEAT.BrainCompanion(canvas, new Vector3(-3, 1, 0), false);
         }

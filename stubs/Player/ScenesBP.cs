@@ -1,5 +1,6 @@
 /*
- * Part of the stand-in for Unity's player: the BP companion and the scenes it plays alone.
+ * Part of the stand-in for Unity's player: the BP companion, which the game and observation scenes
+ * (Scenes.cs) add.
  */
 using pritatia.game;
 using UnityEngine;
@@ -25,16 +26,6 @@ namespace Player
             companion.head = root.transform.FindChild("Head").gameObject;
             companion.gatheringAnalytics = gatheringAnalytics;
             companion.analyticsFileHeader = "BP companion playing BPNetwork(2017-23-4_06-49-46).dat" + System.Environment.NewLine;
-        }
-
-        /// <summary> The companion alone against the rounds, gathering analytics. </summary>
-        public static void ObserveScene()
-        {
-            Prefabs.Arena();
-            Canvas canvas = Prefabs.GameMaster();
-            Prefabs.Rounds(canvas, new Vector3(0, 0, 15));
-            Prefabs.CompanionUI(canvas);
-            Companion(canvas, new Vector3(0, 1, 0), true);
         }
     }
 }

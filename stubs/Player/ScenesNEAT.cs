@@ -1,6 +1,5 @@
 /*
- * Part of the stand-in for Unity's player: the NEAT companion and its training and observation
- * scenes.
+ * Part of the stand-in for Unity's player: the NEAT companion and its training scenes.
  */
 using System.Collections.Generic;
 using pritatia.game;
@@ -32,26 +31,14 @@ namespace Player
             companion.saveOrganisms = false;
         }
 
-        public static void ObserveScene()
-        {
-            Prefabs.Arena();
-            Canvas canvas = Prefabs.GameMaster();
-            Prefabs.Rounds(canvas, new Vector3(0, 0, 15));
-            Prefabs.CompanionUI(canvas);
-            BrainCompanion(canvas, new Vector3(0, 1, 0), true);
-        }
-
         /// <summary>
         /// One companion tries the organisms in turn against the rounds (runNEAT, writeAnalytics and
         /// saveOrganisms on); a drill of two enemies stands ready for each companion reset.
         /// </summary>
         public static void SingleTraining()
         {
-            Prefabs.Arena();
-            Canvas canvas = Prefabs.GameMaster();
+            Canvas canvas = Scenes.Fight(false);
             TrainingUI(canvas);
-            Prefabs.Rounds(canvas, new Vector3(0, 0, 15));
-            Prefabs.CompanionUI(canvas);
             TrainingDrill drill = Build.Obj("TrainingDrill").AddComponent<TrainingDrill>();
             drill.enemyBase = Prefabs.Enemy(EnemyTypes.Common, null);
             foreach (Vector3 position in new[] { new Vector3(-8, 0, 8), new Vector3(8, 0, 8) })

@@ -349,10 +349,7 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get { return true; } }
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     public sealed class Coroutine : YieldInstruction
     {

@@ -267,8 +267,6 @@ namespace UnityEngine
         public static float Log(float f) { return (float)Math.Log(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static float Min(float a, float b) { return a < b ? a : b; }
-        public static float Max(float a, float b) { return a > b ? a : b; }
         public static float MoveTowards(float current, float target, float maxDelta)
         {
             if (Math.Abs(target - current) <= maxDelta) return target;

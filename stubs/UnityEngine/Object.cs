@@ -269,7 +269,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         private Vector3 m_LocalPosition = Vector3.zero;
         private Quaternion m_LocalRotation = Quaternion.identity;
@@ -330,8 +330,6 @@ namespace UnityEngine
             return null;
         }
 
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {
             localRotation = localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
@@ -342,9 +340,6 @@ namespace UnityEngine
             Vector3 dir = target.position - position;
             if (dir != Vector3.zero) rotation = Quaternion.LookRotation(dir);
         }
-
-        public Vector3 TransformPoint(Vector3 point) { return position + rotation * point; }
-        public Vector3 InverseTransformPoint(Vector3 point) { return Quaternion.Inverse(rotation) * (point - position); }
     }
 
     public class RectTransform : Transform { }

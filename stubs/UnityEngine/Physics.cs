@@ -117,7 +117,6 @@ namespace UnityEngine
     {
         public Vector3 velocity = Vector3.zero;
         public float mass = 1f;
-        public float drag;
         public bool useGravity = true;
         public bool isKinematic;
         private Vector3 m_Force, m_Impulse;
@@ -143,7 +142,6 @@ namespace UnityEngine
             m_Force = Vector3.zero;
             m_Impulse = Vector3.zero;
             if (useGravity) velocity += Physics.gravity * dt;
-            if (drag > 0f) velocity *= Math.Max(0f, 1f - drag * dt);
             transform.position += velocity * dt;
         }
     }
