@@ -1,8 +1,7 @@
 /*
  * Tests of the BP companion's jobs (issue 5): gameSceneBP, observeSceneBP, observeSceneBoth and the
  * README's example for the network and fuzzy-logic libraries. Each runs in a temporary working
- * folder holding a copy of the shipped network and an empty Assets/BPAnalytics, as the project
- * root holds them, so nothing is written into the checkout.
+ * folder holding a copy of the shipped Assets (TempCwd), so nothing is written into the checkout.
  */
 using System;
 using System.IO;
@@ -15,28 +14,9 @@ using Xunit;
 
 namespace Tests
 {
-    public class BPCompanionTests : IDisposable
+    public class BPCompanionTests : TempCwd
     {
         private const string Network = "BPNetwork(2017-23-4_06-49-46).dat";
-        private readonly string home = Directory.GetCurrentDirectory();
-        private readonly string temp = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
-        public BPCompanionTests()
-        {
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "Game.sln"))) root = Path.GetDirectoryName(root);
-            Directory.CreateDirectory(Path.Combine(temp, "Assets/BPAnalytics"));
-            Directory.CreateDirectory(Path.Combine(temp, "Assets/StreamingAssets"));
-            File.Copy(Path.Combine(root, "Assets/StreamingAssets", Network), Path.Combine(temp, "Assets/StreamingAssets", Network));
-            Directory.SetCurrentDirectory(temp);
-            pritatia.NEAT.Global.GroupTraining = false;
-        }
-
-        public void Dispose()
-        {
-            Directory.SetCurrentDirectory(home);
-            Directory.Delete(temp, true);
-        }
 
         [Fact]
         public void GameSceneBP_CompanionAimsFiresCountsRespawnsTestsAndSaves()
@@ -91,12 +71,14 @@ namespace Tests
         }
 
         [Fact]
-        public void ObserveSceneBoth_BPCompanionFights()
+        public void ObserveSceneBoth_BothCompanionsFight()
         {
-            SceneRunner run = new SceneRunner("observeSceneBoth").Play(100);
-            Companion companion = SceneRunner.Find<Companion>("Companion");
+            SceneRunner run = new SceneRunner("observeSceneBoth");
+            Companion bp = SceneRunner.Find<Companion>("Companion");
+            pritatia.game.CompanionNEAT neat = SceneRunner.Find<pritatia.game.CompanionNEAT>("CompanionNEAT");
+            for (int i = 0; i < 40 && (bp.Data == null || neat.Data == null || bp.Data.Hits == 0 || neat.Data.Hits == 0); i++) run.Play(50);
             Assert.Contains("Network file loaded", run.Log);
-            Assert.True(companion.Data.Hits > 0);
+            Assert.True(bp.Data.Hits > 0 && neat.Data.Hits > 0);
         }
 
         [Fact]

@@ -1,8 +1,8 @@
 /*
- * The player program's scenes as the start command runs them: the menu, the Hopfield grid and the
- * sample controls.
+ * The player program's scenes as the start command runs them, from a copy of the project's
+ * Assets (TempCwd): the player, the rounds, GameMaster's keys, the menu, the sample controls and
+ * the Hopfield grid.
  */
-using System.Linq;
 using pritatia.game;
 using pritatia.NEAT;
 using UnityEngine;
@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class GameTests
+    public class GameTests : TempCwd
     {
         /// <summary>
         /// gameSceneBP with the rounds held and the companion idle, so the player is alone with the

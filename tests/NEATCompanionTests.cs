@@ -1,7 +1,7 @@
 /*
  * Tests of the NEAT companion's jobs through the scenes as the player program builds them: single
  * training, group training and a shipped brain played in observeSceneNEAT; then the weight
- * mutation that every offspring rests on. Files are written under a fresh temporary folder.
+ * mutation that every offspring rests on. Files are written under a fresh temporary folder (TempCwd).
  */
 using System;
 using System.IO;
@@ -13,23 +13,11 @@ using Xunit;
 
 namespace Tests
 {
-    public class NEATCompanionTests : IDisposable
+    public class NEATCompanionTests : TempCwd
     {
-        private readonly string home = Directory.GetCurrentDirectory();
-        private readonly string temp = Path.Combine(Path.GetTempPath(), "neat-" + Guid.NewGuid().ToString("N"));
-
         public NEATCompanionTests()
         {
-            Directory.CreateDirectory(temp);
-            Directory.SetCurrentDirectory(temp);
-            Global.GroupTraining = false;
             ProjectGlobals.organismName = null;
-        }
-
-        public void Dispose()
-        {
-            Directory.SetCurrentDirectory(home);
-            Directory.Delete(temp, true);
         }
 
         private string[] Files(string folder, string pattern)
@@ -88,11 +76,6 @@ namespace Tests
         [Fact]
         public void ObservedBrainFightsAndIsScoredAtEachDeath()
         {
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "Assets/StreamingAssets/" + Player.ScenesNEAT.Brain))) root = Path.GetDirectoryName(root.TrimEnd('/'));
-            Directory.CreateDirectory("Assets/StreamingAssets");
-            File.Copy(Path.Combine(root, "Assets/StreamingAssets/" + Player.ScenesNEAT.Brain), "Assets/StreamingAssets/" + Player.ScenesNEAT.Brain);
-
             SceneRunner run = new SceneRunner("observeSceneNEAT");
             CompanionNEAT companion = SceneRunner.Find<CompanionNEAT>("CompanionNEAT");
             for (int i = 0; i < 30 && (companion.Data == null || companion.Data.Hits == 0); i++) run.Play(50);
