@@ -76,6 +76,31 @@ namespace Tests
         }
 
         [Fact]
+        public void ALoneStagnantSpeciesStillBreedsTheWholePopulation()
+        {
+            object population = SeedPopulation();
+            // Every offspring joins the first species; no fitness ever rises, so from DropOffAge + 5
+            // generations on Epoch hands the whole population to the one species left.
+            Global.CompatThreshold = 1000f;
+            try
+            {
+                for (int generation = 1; generation <= Global.DropOffAge + 8; generation++)
+                {
+                    foreach (object o in Organisms(population))
+                        o.GetType().GetProperty("Fitness").SetValue(o, 1f);
+                    Call(population, "RankSpecies");
+                    Call(population, "Epoch", generation, 5);
+                    Assert.Equal(Global.PopulationSize, Organisms(population).Count());
+                }
+                Assert.Single((IList)Prop(population, "SpeciesList"));
+            }
+            finally
+            {
+                Global.Initialise();
+            }
+        }
+
+        [Fact]
         public void MatingAndMutationKeepGenomesValid()
         {
             object population = SeedPopulation();
