@@ -94,6 +94,19 @@ namespace Tests
         }
 
         [Fact]
+        public void SlainEnemiesLeaveTheCompanionsSensoryListAsTheyDie()
+        {
+            SceneRunner run = new SceneRunner("observeSceneNEAT");
+            CompanionSensory sensory = UnityEngine.Object.FindObjectOfType<CompanionSensory>();
+            for (int i = 0; i < 20 && sensory.EnemyTransforms.Count == 0; i++) run.Play(10);
+            Transform tracked = sensory.EnemyTransforms[0];
+            tracked.GetComponentInChildren<Enemy>().health = 0;
+            run.Play(3);
+            Assert.True(tracked != null, "still in the scene, dying");
+            Assert.DoesNotContain(tracked, sensory.EnemyTransforms);
+        }
+
+        [Fact]
         public void GaussianMutationChangesOffspringWeights()
         {
             Global.Initialise();
