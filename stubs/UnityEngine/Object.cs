@@ -31,18 +31,16 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) { return !(a == b); }
         public static implicit operator bool(Object o) { return !IsNull(o); }
 
+        /// <summary> The scripts instantiate GameObjects only. </summary>
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            GameObject go = original as GameObject ?? ((Component)original).gameObject;
-            GameObject clone = Cloner.Clone(go, position, rotation);
-            return original is GameObject ? (Object)clone : Cloner.Counterpart((Component)original, clone);
+            return Cloner.Clone((GameObject)original, position, rotation);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            GameObject go = original as GameObject ?? (original as Component).gameObject;
-            GameObject clone = Cloner.Clone(go, go.transform.position, go.transform.rotation);
-            return original is GameObject ? clone as T : Cloner.Counterpart(original as Component, clone) as T;
+            GameObject go = (GameObject)(Object)original;
+            return Cloner.Clone(go, go.transform.position, go.transform.rotation) as T;
         }
 
         /// <summary> Takes effect at the end of the frame, as in Unity. </summary>
@@ -228,7 +226,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -291,7 +288,7 @@ namespace UnityEngine
             set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
@@ -368,13 +365,6 @@ namespace UnityEngine
                 if (pair.Key is Component) ((Component)pair.Value).OnAttach();
             if (!Engine.loading && clone.activeInHierarchy) Engine.AwakenTree(clone);
             return clone;
-        }
-
-        public static Component Counterpart(Component original, GameObject clone)
-        {
-            foreach (Component c in clone.components)
-                if (c.GetType() == original.GetType()) return c;
-            return null;
         }
 
         private static GameObject CopyTree(GameObject original, Transform parent, Dictionary<Object, Object> map)
