@@ -241,13 +241,20 @@ namespace Player
             return list;
         }
 
-        /// <summary> The round system, its banner on the canvas and one spawner per position. </summary>
-        public static RoundSystem Rounds(Canvas canvas, params Vector3[] spawnerPositions)
+        /// <summary> The round banner: RoundSystemUI with its pulsing text. </summary>
+        public static RoundSystemUI RoundBanner(Canvas canvas)
         {
             RoundSystemUI ui = Build.Obj("RoundSystemUI", canvas.transform).AddComponent<RoundSystemUI>();
             ui.roundText = Build.Label("RoundText", ui.transform);
             ui.roundTextPulse = ui.roundText.gameObject.AddComponent<TextPulse>();
             ui.roundTextPulse.text = ui.roundText;
+            return ui;
+        }
+
+        /// <summary> The round system, its banner on the canvas and one spawner per position. </summary>
+        public static RoundSystem Rounds(Canvas canvas, params Vector3[] spawnerPositions)
+        {
+            RoundSystemUI ui = RoundBanner(canvas);
             List<GameObject> enemies = EnemyPrefabs();
             List<GameObject> effects = SpawnEffects();
             for (int i = 0; i < spawnerPositions.Length; i++)

@@ -58,10 +58,7 @@ namespace Player
             group.saveOrganisms = true;
             Canvas canvas = Prefabs.GameMaster();
             group.UI = TrainingUI(canvas);
-            RoundSystemUI ui = Build.Obj("RoundSystemUI", canvas.transform).AddComponent<RoundSystemUI>();
-            ui.roundText = Build.Label("RoundText", ui.transform);
-            ui.roundTextPulse = ui.roundText.gameObject.AddComponent<TextPulse>();
-            ui.roundTextPulse.text = ui.roundText;
+            Prefabs.RoundBanner(canvas);
             List<GameObject> enemies = Prefabs.EnemyPrefabs();
             List<GameObject> effects = Prefabs.SpawnEffects();
             for (int i = 0; i < Stages; i++)
