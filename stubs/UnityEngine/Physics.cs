@@ -284,6 +284,9 @@ namespace UnityEngine
         {
             s_Bodies.RemoveAll(b => b.destroyed);
             List<Collider> live = LiveColliders();
+            // Each collider's Rigidbody, looked up once for the step.
+            Dictionary<Collider, Rigidbody> bodyOf = new Dictionary<Collider, Rigidbody>();
+            foreach (Collider c in live) bodyOf[c] = c.attachedRigidbody;
             HashSet<Pair> contacts = new HashSet<Pair>();
             foreach (Rigidbody rb in s_Bodies.ToArray())
             {
@@ -291,10 +294,10 @@ namespace UnityEngine
                 rb.Integrate(dt);
                 foreach (Collider own in live)
                 {
-                    if (own.isTrigger || own.attachedRigidbody != rb) continue;
+                    if (own.isTrigger || bodyOf[own] != rb) continue;
                     foreach (Collider other in live)
                     {
-                        if (other.isTrigger || other.attachedRigidbody == rb || !Interact(own, other)) continue;
+                        if (other.isTrigger || bodyOf[other] == rb || !Interact(own, other)) continue;
                         Vector3 push;
                         if (!Overlap(own, other, out push)) continue;
                         rb.transform.position += push;
@@ -313,7 +316,7 @@ namespace UnityEngine
                     SendCollision(p.b, p.a);
                 }
             s_Contacts = contacts;
-            UpdateTriggers(live);
+            UpdateTriggers(live, bodyOf);
         }
 
         private static void ApplyFriction(Rigidbody rb, float dt)
@@ -325,7 +328,7 @@ namespace UnityEngine
             rb.velocity = new Vector3(flat.x / speed * slowed, rb.velocity.y, flat.z / speed * slowed);
         }
 
-        private static void UpdateTriggers(List<Collider> live)
+        private static void UpdateTriggers(List<Collider> live, Dictionary<Collider, Rigidbody> bodyOf)
         {
             HashSet<Pair> now = new HashSet<Pair>();
             for (int i = 0; i < live.Count; i++)
@@ -333,7 +336,7 @@ namespace UnityEngine
                 {
                     Collider a = live[i], b = live[j];
                     if (!a.isTrigger && !b.isTrigger) continue;
-                    Rigidbody ra = a.attachedRigidbody, rbb = b.attachedRigidbody;
+                    Rigidbody ra = bodyOf[a], rbb = bodyOf[b];
                     if ((ra == null && rbb == null) || ra == rbb || !Interact(a, b)) continue;
                     Vector3 push;
                     if (Overlap(a, b, out push)) now.Add(new Pair(a, b));
