@@ -112,7 +112,9 @@ namespace Tests
             Global.Initialise();
             Genome genome = new Genome(3, 2, 0, GenomeType.NoHidden);
             float[] before = genome.Genes.Select(g => g.GeneLink.Weight).ToArray();
-            genome.MutateWeights(Global.WeightMutationPower, 1f, Mutator.Gaussian);
+            // One call may keep every weight when its draws land below both thresholds.
+            for (int i = 0; i < 5; i++)
+                genome.MutateWeights(Global.WeightMutationPower, 1f, Mutator.Gaussian);
             Assert.NotEqual(before, genome.Genes.Select(g => g.GeneLink.Weight).ToArray());
         }
     }
