@@ -16,23 +16,26 @@ namespace Tests
     {
         private readonly StringWriter log = new StringWriter();
 
-        public SceneRunner(string scene, int seed = 1)
+        public SceneRunner(string scene)
         {
-            // A fresh player process starts outside group training.
-            pritatia.NEAT.Global.GroupTraining = false;
-            Engine.output = log;
-            Project.Setup(seed);
+            Start();
             Engine.LoadScene(scene);
         }
 
         /// <summary> A scene of the test's own, built with the program's prefabs and settings. </summary>
         public SceneRunner(Action build)
         {
+            Start();
+            Engine.RegisterScene("test", build);
+            Engine.LoadScene("test");
+        }
+
+        private void Start()
+        {
+            // A fresh player process starts outside group training.
             pritatia.NEAT.Global.GroupTraining = false;
             Engine.output = log;
             Project.Setup(1);
-            Engine.RegisterScene("test", build);
-            Engine.LoadScene("test");
         }
 
         /// <summary> Runs frames on scripted events, in the start command's form (frame numbers are Time.frameCount's). </summary>

@@ -23,11 +23,6 @@ namespace Player
             return go;
         }
 
-        public static T Add<T>(GameObject go) where T : Component
-        {
-            return go.AddComponent<T>();
-        }
-
         public static BoxCollider Box(GameObject go, Vector3 size, bool trigger = false, Vector3 center = default(Vector3))
         {
             BoxCollider box = go.AddComponent<BoxCollider>();

@@ -26,6 +26,8 @@ namespace Player
             public int from, to;
             public bool atEnd;
             public string action;
+            /// <summary> The key held, when the action names one. </summary>
+            public KeyCode? key;
         }
 
         public static int Main(string[] args)
@@ -44,7 +46,7 @@ namespace Player
                 Console.Error.WriteLine("scenes: " + string.Join(", ", Project.SceneNames));
                 return 2;
             }
-            int frames = 600;
+            int frames;
             int first = 1;
             if (rest.Count > 1 && int.TryParse(rest[1], out frames)) first = 2;
             else frames = 600;
@@ -67,6 +69,8 @@ namespace Player
             int colon = text.IndexOf(':');
             if (colon < 0) throw new ArgumentException("An event is <frames>:<action>: " + text);
             ScriptEvent e = new ScriptEvent { action = text.Substring(colon + 1) };
+            KeyCode key;
+            if (!e.action.Contains("=") && Enum.TryParse(e.action, out key)) e.key = key;
             string when = text.Substring(0, colon);
             if (when == "end") e.atEnd = true;
             else
@@ -88,7 +92,7 @@ namespace Player
             foreach (string text in events) script.Add(Parse(text));
             HashSet<KeyCode> keys = new HashSet<KeyCode>();
             foreach (ScriptEvent e in script)
-                if (IsKey(e.action)) keys.Add((KeyCode)Enum.Parse(typeof(KeyCode), e.action));
+                if (e.key != null) keys.Add(e.key.Value);
 
             int last = Time.frameCount + frames;
             for (int frame = Time.frameCount + 1; frame <= last; frame++)
@@ -98,7 +102,7 @@ namespace Player
                 foreach (ScriptEvent e in script)
                 {
                     if (e.atEnd || frame < e.from || frame > e.to) continue;
-                    if (IsKey(e.action)) Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), e.action), true);
+                    if (e.key != null) Input.SetKey(e.key.Value, true);
                     else if (e.action.StartsWith("mouse="))
                     {
                         string[] xy = e.action.Substring(6).Split(',');
@@ -120,12 +124,6 @@ namespace Player
                     if (!e.atEnd && frame == e.from && e.action.StartsWith("inspect="))
                         Inspector.Print(e.action.Substring(8).Split(','));
             }
-        }
-
-        private static bool IsKey(string action)
-        {
-            KeyCode key;
-            return !action.Contains("=") && Enum.TryParse(action, out key);
         }
 
         /// <summary> A UI click: what the EventSystem would deliver to the named object. </summary>

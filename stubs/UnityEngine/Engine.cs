@@ -37,6 +37,7 @@ namespace UnityEngine
         internal static int sceneCount { get { return s_SceneNames.Count; } }
         internal static int loadedScene = -1;
         internal static string SceneName(int index) { return s_SceneNames[index]; }
+        internal static int SceneIndex(string name) { return s_SceneNames.IndexOf(name); }
 
         public static void RegisterScene(string name, Action build)
         {
@@ -94,7 +95,7 @@ namespace UnityEngine
 
         public static void LoadScene(string name)
         {
-            int index = s_SceneNames.IndexOf(name);
+            int index = SceneIndex(name);
             if (index < 0) throw new ArgumentException("No scene named " + name);
             LoadScene(index);
         }
@@ -525,9 +526,9 @@ namespace UnityEngine
 
         public static void LoadLevel(string name)
         {
-            for (int i = 0; i < Engine.sceneCount; i++)
-                if (Engine.SceneName(i) == name) { Engine.RequestLoad(i); return; }
-            Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
+            int index = Engine.SceneIndex(name);
+            if (index >= 0) Engine.RequestLoad(index);
+            else Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
         }
 
         public static AsyncOperation LoadLevelAsync(string name)

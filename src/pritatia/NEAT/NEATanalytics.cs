@@ -67,12 +67,7 @@ namespace pritatia.NEAT
             {
                 // The name may carry a folder of its own (a brain name such as "Run 3/Gen 5.organism"),
                 // so the folder is taken from the complete name.
-                string folder = Path.GetDirectoryName(completeName);
-                if (!string.IsNullOrEmpty(folder))
-                {
-                    Directory.CreateDirectory(folder);
-                }
-
+                Directory.CreateDirectory(Path.GetDirectoryName(completeName));
                 File.WriteAllText(completeName, _header);
             }
         }
