@@ -102,6 +102,26 @@ namespace Tests
         }
 
         [Fact]
+        public void EnemiesWalkUpToAStillPlayerAndLandTheirBlowsButNotBeyondReach()
+        {
+            SceneRunner run = PlayerAlone();
+            PlayerController player = SceneRunner.Find<PlayerController>("Player");
+            Enemy heavy = PlaceEnemy(run, EnemyTypes.Heavy, new Vector3(0, 0, 2.6f), player.transform, 60, new Vector2(3, 6));
+            run.Play(60);
+            Assert.Equal(300, player.health);
+            Assert.False(heavy.melee.GetHurtBox.attack, "no swing at a player beyond the hurt box");
+            Object.Destroy(heavy.transform.parent.gameObject);
+
+            Enemy common = PlaceEnemy(run, EnemyTypes.Common, new Vector3(0, 0, 6), player.transform, 15, new Vector2(2, 2));
+            common.canMove = true;
+            for (int i = 0; i < 200 && player.health == 300; i++) run.Play(1);
+            Assert.Equal(285, player.health);
+            Assert.True(GameObject.Find("Stunned") != null, "stunned by the blow");
+            run.Play(10);
+            Assert.True(player.transform.position.z < -0.3f, "knocked back to " + player.transform.position.z);
+        }
+
+        [Fact]
         public void PlayerDeathReloadsTheGameScene()
         {
             SceneRunner run = PlayerAlone();
@@ -227,14 +247,24 @@ namespace Tests
         }
 
         [Fact]
-        public void PlaceTargetWithMouseMovesTheTargetOntoTheClickedFloor()
+        public void PlaceTargetWithMousePutsTheTargetOnTheFloorClickedThroughEachCamera()
         {
-            // The main camera stands at (0, 10, -10), pitched 45 degrees down with a 60 degree field of view.
-            new SceneRunner("MenuScene").Play(2, "2:mouse=960,300", "2:Mouse0");
-            Vector3 target = GameObject.Find("Target").transform.position;
-            Assert.Equal(1.5f, target.y, 3);
-            Assert.Equal(0f, target.x, 3);
-            Assert.InRange(target.z, -4.2f, -4.0f);
+            // 60 degree fields of view: the main camera at (0, 10, -10) pitched 45 degrees down,
+            // the top one 20 above the floor's centre, the side one at (-15, 3, 0) facing +x.
+            SceneRunner run = new SceneRunner("MenuScene").Play(2, "2:mouse=960,300", "2:Mouse0");
+            Vector3 main = GameObject.Find("Target").transform.position;
+            run.Play(2, "3:click=NextCamera", "4:Mouse0");
+            Vector3 top = GameObject.Find("Target").transform.position;
+            run.Play(2, "5:click=NextCamera", "6:Mouse0");
+            Vector3 side = GameObject.Find("Target").transform.position;
+            Assert.DoesNotContain("Exception", run.Log);
+            foreach (Vector3 target in new[] { main, top, side }) Assert.Equal(1.5f, target.y, 3);
+            Assert.Equal(0f, main.x, 3);
+            Assert.InRange(main.z, -4.2f, -4.0f);
+            Assert.Equal(0f, top.x, 3);
+            Assert.Equal(-5.132f, top.z, 3);
+            Assert.Equal(-3.309f, side.x, 3);
+            Assert.Equal(0f, side.z, 3);
         }
 
         [Fact]

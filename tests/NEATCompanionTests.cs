@@ -47,6 +47,18 @@ namespace Tests
         }
 
         [Fact]
+        public void LeavingGroupTrainingLeavesTheNextGameSceneItsRounds()
+        {
+            SceneRunner run = new SceneRunner("trainingSceneNEAT(group)(Async)").Play(2, "2:Escape");
+            // Still set, it would keep the next RoundSystem from finding its spawners for ever.
+            Assert.False(Global.GroupTraining);
+            run.Play(150, "4:click=gameSceneNEAT");
+            Assert.Equal("ROUND 1 - WAVE 1", SceneRunner.Find<UnityEngine.UI.Text>("RoundText").text);
+            Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<Enemy>());
+            Assert.DoesNotContain("Exception", run.Log);
+        }
+
+        [Fact]
         public void GroupTrainingHandsOutOrganismsAsCompanionsDie()
         {
             SceneRunner run = new SceneRunner("trainingSceneNEAT(group)(Async)").Play(5);

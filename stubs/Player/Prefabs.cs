@@ -189,9 +189,11 @@ namespace Player
             melee.attackSpeed = heavy ? 0.8f : 0.5f;
             melee.attackSize = 1.5f;
             melee.hitStun = heavy ? 0.75f : 0.5f;
-            GameObject detectorObj = Build.Obj("Detector", meleeObj.transform, new Vector3(0, 0, -0.25f), "Ignore Raycast");
+            // The detector covers the resting hurt box at full body height, so whatever it sees the
+            // swing reaches from its first frame.
+            GameObject detectorObj = Build.Obj("Detector", meleeObj.transform, Vector3.zero, "Ignore Raycast");
             melee.detector = detectorObj.AddComponent<Detector>();
-            Build.Box(detectorObj, new Vector3(1.5f, 2, 2.5f), true);
+            Build.Box(detectorObj, new Vector3(1, 2, 1), true);
             Build.Particles("MeleeParticles", meleeObj.transform);
             enemy.melee = melee;
 

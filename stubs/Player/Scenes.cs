@@ -75,8 +75,9 @@ namespace Player
 
             Prefabs.Arena();
             Camera main = Build.Cam("MainCamera", null, new Vector3(0, 10, -10), new Vector3(45, 0, 0), "MainCamera");
-            Camera top = Build.Cam("TopCamera", null, new Vector3(0, 20, 0), new Vector3(90, 0, 0));
-            Camera side = Build.Cam("SideCamera", null, new Vector3(-15, 3, 0), new Vector3(0, 90, 0));
+            // All three are tagged MainCamera: the switch keeps one active, and Camera.main finds it.
+            Camera top = Build.Cam("TopCamera", null, new Vector3(0, 20, 0), new Vector3(90, 0, 0), "MainCamera");
+            Camera side = Build.Cam("SideCamera", null, new Vector3(-15, 3, 0), new Vector3(0, 90, 0), "MainCamera");
             top.gameObject.SetActive(false);
             side.gameObject.SetActive(false);
             CameraSwitch cameraSwitch = Build.Obj("CameraSwitch").AddComponent<CameraSwitch>();

@@ -284,7 +284,7 @@ namespace UnityEngine
                     Component c = (Component)obj;
                     c.destroyed = true;
                     c.gameObject.components.Remove(c);
-                    if (c is MonoBehaviour) ((MonoBehaviour)c).StopAllCoroutines();
+                    if (c is MonoBehaviour) Destroyed((MonoBehaviour)c);
                 }
             }
             s_DestroyQueue.Clear();
@@ -297,9 +297,16 @@ namespace UnityEngine
             foreach (Component c in go.components)
             {
                 c.destroyed = true;
-                if (c is MonoBehaviour) ((MonoBehaviour)c).StopAllCoroutines();
+                if (c is MonoBehaviour) Destroyed((MonoBehaviour)c);
             }
             foreach (Transform child in go.transform.children) MarkDestroyed(child.gameObject);
+        }
+
+        /// <summary> Stops a destroyed behaviour's coroutines; OnDestroy goes to those that were awoken. </summary>
+        private static void Destroyed(MonoBehaviour mb)
+        {
+            mb.StopAllCoroutines();
+            if (mb.awoken) Messages.Send(mb, "OnDestroy");
         }
     }
 

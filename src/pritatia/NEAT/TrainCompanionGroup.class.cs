@@ -178,6 +178,12 @@ namespace pritatia.NEAT
             analytics.Add(Environment.NewLine + "Group Training time: " + trainingTime);
         }
 
+        // Statics outlive the scene, so the flag set in Start is cleared when the scene is left.
+        void OnDestroy()
+        {
+            Global.GroupTraining = false;
+        }
+
         /// <summary>
         /// Runs one training step per frame, activating the network of every living companion once.
         /// </summary>
