@@ -90,8 +90,10 @@ namespace Tests
         {
             SceneRunner run = new SceneRunner("observeSceneNEAT");
             CompanionNEAT companion = SceneRunner.Find<CompanionNEAT>("CompanionNEAT");
-            for (int i = 0; i < 30 && (companion.Data == null || companion.Data.Hits == 0); i++) run.Play(50);
+            for (int i = 0; i < 1500 && (companion.Data == null || companion.Data.Hits < 4); i++) run.Play(1);
             Assert.True(companion.Data.DamageDealt > 0);
+            // Its shots hit, so it fired in its line of fire: some frames of that, 0.02 s each.
+            Assert.True(companion.LOFtime >= 0.1f, "LOF time " + companion.LOFtime);
             run.Play(2, (Time.frameCount + 1) + ":Alpha1");
             Assert.Contains("Current Fitness: ", run.Log);
 

@@ -185,11 +185,14 @@ namespace Tests
 
             float[] on = { 0.9f, 0.1f, 0.7f, 0.5f, 0.8f, 0.2f, 0.2f };
             float[] fireOff = { 0.9f, 0.1f, 0.7f, 0.5f, 0.3f, 0.2f, 0.2f };
-            ButtonState[] fire = { ButtonState.Pressed, ButtonState.Held, ButtonState.Released, ButtonState.Neutral };
+            // Fire on, held, off, and on again: a press after a release fires too.
+            ButtonState[] fire = { ButtonState.Pressed, ButtonState.Pressed, ButtonState.Released, ButtonState.Pressed };
             for (int frame = 0; frame < fire.Length; frame++)
             {
-                // As CompanionNEAT.UseBrain each frame, then its controller.Update.
-                float[] activations = frame < 2 ? on : fireOff;
+                // As CompanionNEAT each frame: the last frame's end, UseBrain, then controller.Update.
+                controller.PrevButtons = controller.Buttons;
+                controller.LateUpdate();
+                float[] activations = frame != 2 ? on : fireOff;
                 List<NNode> outputs = new List<NNode>();
                 for (int i = 0; i < activations.Length; i++)
                 {
@@ -204,7 +207,7 @@ namespace Tests
                 // On above 0.5: output 3 at 0.5 leaves Down up.
                 Assert.Equal(new bool[] { true, false, true, false }, controller.KeypadInput);
                 Assert.Equal(fire[frame], controller[5]);
-                Assert.Equal(frame < 2, buttonUI.transform.GetChild(5).GetChild(0).GetComponent<Image>().enabled);
+                Assert.Equal(frame != 2, buttonUI.transform.GetChild(5).GetChild(0).GetComponent<Image>().enabled);
             }
             Assert.Equal(ButtonState.Pressed, controller[0]);
             Assert.Equal(ButtonState.Released, controller[1]);

@@ -303,9 +303,8 @@ namespace pritatia.BPNetwork
                             Debug.Log("It's not you it's me");
                             break;
                         }
+                        this.Init();    //Restart training
                     }
-
-                    this.Init();
                 }
 
             } while (errorSum > 0.1f);

@@ -113,30 +113,16 @@ namespace pritatia.NEAT
         }
 
         /// <summary>
-        /// Fire button: Pressed on the first frame the output is on and Held while it stays on
-        /// (CompanionNEAT.ShootInput fires on both), then Released for one frame and Neutral.
-        /// VirtualController.LateUpdate does not reset this button and PressButton would turn a
-        /// press that follows a release into Down, which does not fire, so the state is set here;
-        /// PressButton and ReleaseButton are still called to switch the button's UI image.
+        /// Fire button, as Companion.RespondToEnemy: pressed while the output is on (so that
+        /// CompanionNEAT.ShootInput fires), released otherwise; VirtualController.LateUpdate then
+        /// returns it to Neutral.
         /// </summary>
         private void SetFire(VirtualController _controller)
         {
-            ButtonState state = _controller[fireButton];
-
             if (IsOn(fireOutput))
-            {
-                bool alreadyOn = state == ButtonState.Pressed || state == ButtonState.Held;
                 _controller.PressButton(fireButton);
-                _controller[fireButton] = alreadyOn ? ButtonState.Held : ButtonState.Pressed;
-            }
-            else if (state == ButtonState.Released || state == ButtonState.Neutral)
-            {
-                _controller[fireButton] = ButtonState.Neutral;
-            }
             else
-            {
                 _controller.ReleaseButton(fireButton);
-            }
         }
 
         /// <summary>

@@ -13,7 +13,9 @@ namespace pritatia.game
 
     public enum ButtonState { Neutral, Pressed, Down, Held, Released }
 
-    public enum ButtonType { Left, Right, Up, Down, Attack_One, Total }
+    // Total counts the controller's six buttons (VirtualController.actions), so LateUpdate
+    // returns each released one to Neutral; the companions jump on 4 and fire on 5.
+    public enum ButtonType { Left, Right, Up, Down, Attack_One, Attack_Two, Total }
 
     public enum ControlType { Keypad }
 
