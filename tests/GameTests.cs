@@ -86,11 +86,20 @@ namespace Tests
         {
             SceneRunner run = PlayerAlone();
             PlayerController player = SceneRunner.Find<PlayerController>("Player");
-            Enemy brute = PlaceEnemy(run, EnemyTypes.Common, new Vector3(0, 0, 1.8f), player.transform, 20, new Vector2(2, 2));
-            run.Play(10);
+            Enemy heavy = PlaceEnemy(run, EnemyTypes.Heavy, new Vector3(0, 0, 2.6f), player.transform, 60, new Vector2(3, 6));
+            run.Play(60);
+            Assert.Equal(300, player.health);
+            Assert.False(heavy.melee.GetHurtBox.attack, "no swing at a player beyond the hurt box");
+            Object.Destroy(heavy.transform.parent.gameObject);
+
+            // An enemy that walks up to the still player stops where its blow lands.
+            Enemy brute = PlaceEnemy(run, EnemyTypes.Common, new Vector3(0, 0, 6), player.transform, 20, new Vector2(2, 2));
+            brute.canMove = true;
+            for (int i = 0; i < 200 && player.health == 300; i++) run.Play(1);
             Assert.Equal(280, player.health);
             Assert.True(GameObject.Find("Stunned") != null, "stunned while the blow lasts");
-            Assert.True(player.transform.position.z < -0.2f);
+            run.Play(10);
+            Assert.True(player.transform.position.z < -0.3f, "knocked back to " + player.transform.position.z);
             Object.Destroy(brute.transform.parent.gameObject);
             run.Play(60);
             Assert.Equal(280, (int)SceneRunner.Find<Slider>("PlayerHealth").value);
@@ -99,26 +108,6 @@ namespace Tests
             PlaceEnemy(run, EnemyTypes.Wizard, player.transform.position + new Vector3(0, -1, 6), player.transform, 15, new Vector2(1, 1));
             run.Play(150);
             Assert.Equal(265, player.health);
-        }
-
-        [Fact]
-        public void EnemiesWalkUpToAStillPlayerAndLandTheirBlowsButNotBeyondReach()
-        {
-            SceneRunner run = PlayerAlone();
-            PlayerController player = SceneRunner.Find<PlayerController>("Player");
-            Enemy heavy = PlaceEnemy(run, EnemyTypes.Heavy, new Vector3(0, 0, 2.6f), player.transform, 60, new Vector2(3, 6));
-            run.Play(60);
-            Assert.Equal(300, player.health);
-            Assert.False(heavy.melee.GetHurtBox.attack, "no swing at a player beyond the hurt box");
-            Object.Destroy(heavy.transform.parent.gameObject);
-
-            Enemy common = PlaceEnemy(run, EnemyTypes.Common, new Vector3(0, 0, 6), player.transform, 15, new Vector2(2, 2));
-            common.canMove = true;
-            for (int i = 0; i < 200 && player.health == 300; i++) run.Play(1);
-            Assert.Equal(285, player.health);
-            Assert.True(GameObject.Find("Stunned") != null, "stunned by the blow");
-            run.Play(10);
-            Assert.True(player.transform.position.z < -0.3f, "knocked back to " + player.transform.position.z);
         }
 
         [Fact]
