@@ -1,7 +1,8 @@
 /*
  * Tests of the back-propagation network: online training lowers its error, and a network saved by
  * SaveNetworkToFile and read back (from a path, and by name from StreamingAssets as Companion
- * loads it) answers every trained pattern exactly as the trained one does.
+ * loads it) answers every trained pattern exactly as the trained one does; Train called
+ * directly, on a network built without a training thread, ends with its save.
  */
 using System.IO;
 using System.Linq;
@@ -48,6 +49,22 @@ namespace Tests
                         Assert.Equal(net.Activate(p, i), fromAssets.Activate(p, i));
                     }
                 }
+            }
+        }
+
+        [Fact]
+        public void TrainCalledDirectlyEndsWithItsSave()
+        {
+            StringWriter log = new StringWriter();
+            Engine.output = log;
+            using (new TempCwd())
+            {
+                // The shipped network is trained, so Train's first pass already meets its goal.
+                BPNetwork net = new BPNetwork(false);
+                net.LoadNetworkFromFile("Assets/StreamingAssets/BPNetwork(2017-23-4_06-49-46).dat");
+                net.Train();
+                Assert.Contains("Training completed successfully with 0 restarts", log.ToString());
+                Assert.Single(Directory.GetFiles(".", "BPNetwork(*).dat"));
             }
         }
     }

@@ -266,6 +266,7 @@ namespace pritatia.BPNetwork
 
         public void Train()
         {
+            this.stopWatch = Stopwatch.StartNew();     //Data_Logging
 
             //Online Learning
             float errorSum;
