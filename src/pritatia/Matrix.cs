@@ -121,12 +121,12 @@ namespace pritatia
 
         public override bool Equals(object obj)
         {
-            return base.Equals(obj);
+            return this == (obj as Matrix);
         }
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return rowCount * 31 + coloumCount;
         }
 
         #endregion
@@ -205,7 +205,7 @@ namespace pritatia
 
         public bool isSquare()
         {
-            if (isVector() == true)
+            if (isVector() == true && rowCount != coloumCount)
             {
                 return false;
             }
@@ -261,6 +261,11 @@ namespace pritatia
 
         public static bool operator ==(Matrix matrixA, Matrix matrixB)
         {
+            if(ReferenceEquals(matrixA, null) || ReferenceEquals(matrixB, null))
+            {
+                return ReferenceEquals(matrixA, matrixB);
+            }
+
             if(matrixA.RowCount != matrixB.RowCount || matrixA.ColoumCount != matrixB.ColoumCount)
             {
                 return false;
@@ -294,15 +299,17 @@ namespace pritatia
 
         public static Matrix operator +(Matrix matrix, float f)
         {
+            Matrix sum = new Matrix(matrix.RowCount, matrix.ColoumCount);
+
             for (int i = 0; i < matrix.RowCount; i++)
             {
                 for(int j = 0; j < matrix.ColoumCount; j ++)
                 {
-                    matrix[i, j] = matrix[i, j] + f;
+                    sum[i, j] = matrix[i, j] + f;
                 }
             }
 
-            return matrix;
+            return sum;
         }
 
         public static Matrix operator -(Matrix matrix, float f)
@@ -312,28 +319,32 @@ namespace pritatia
 
         public static Matrix operator *(Matrix matrix, float f)
         {
+            Matrix product = new Matrix(matrix.RowCount, matrix.ColoumCount);
+
             for(int i = 0; i < matrix.RowCount; i++)
             {
                 for(int j = 0; j < matrix.ColoumCount; j++)
                 {
-                    matrix[i, j] = matrix[i, j] * f;
+                    product[i, j] = matrix[i, j] * f;
                 }
             }
 
-            return matrix;
+            return product;
         }
 
         public static Matrix operator /(Matrix matrix, float f)
         {
+            Matrix quotient = new Matrix(matrix.RowCount, matrix.ColoumCount);
+
             for(int i = 0; i < matrix.RowCount; i++)
             {
                 for(int j = 0; j < matrix.ColoumCount; j ++)
                 {
-                    matrix[i, j] = matrix[i, j] / f;
+                    quotient[i, j] = matrix[i, j] / f;
                 }
             }
 
-            return matrix;
+            return quotient;
         }
 
         public static Matrix operator -(Matrix matrix)
@@ -368,7 +379,7 @@ namespace pritatia
 
         public static Matrix operator *(Matrix matrixA, Matrix matrixB)
         {
-            if(matrixA.ColoumCount != matrixB.RowCount && matrixA.RowCount != matrixB.ColoumCount)
+            if(matrixA.ColoumCount != matrixB.RowCount)
             {
                 throw new System.Exception("The two matrices are not compatible for multiplication");
             }
