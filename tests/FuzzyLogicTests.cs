@@ -42,8 +42,9 @@ namespace Tests
             }
 
             // Left (0.2, 0.5) and Middle (0.2, 1/3) cut sets: every sample inside the last Middle
-            // set takes its 1/3, giving -9 over weights totalling 3.6.
-            Assert.Equal(-2.5f, output, 3);
+            // set takes its 1/3, and each adds once the midpoint toward the set's nearer border
+            // (-9.25, -7.25, -5.25, 5) at 1/3, giving -175/12 over weights totalling 74/15.
+            Assert.Equal(-2.956f, output, 3);
         }
 
         [Theory]

@@ -196,6 +196,7 @@ namespace pritatia.FuzzyLogic
             float correspondingHighestYIntersect = 1f;
             // Stays 0 when no other shape contains the point.
             float point2 = 0f;
+            bool intersects = false;
 
             for (int f = 0; f < finalshape.Count; f++)
             {
@@ -209,6 +210,7 @@ namespace pritatia.FuzzyLogic
                 if ((point > finalshape[f].leftBorder.x && point < finalshape[f]
                     .rightBorder.x))
                 {
+                    intersects = true;
                     correspondingHighestY = finalshape[f].ShapeTop;
 
 
@@ -238,8 +240,6 @@ namespace pritatia.FuzzyLogic
                 }
             }
 
-            // The intersection point
-            intersectionPoints.Add(point2);
             // Multiply the original, so that we have correct correspoding Y value.
             point = point*correspondingHighestY;
             // Add the intersection point's corresponding Y value to our list, so that the centroid is calculated correctly
@@ -255,16 +255,18 @@ namespace pritatia.FuzzyLogic
                 }
             }
 
-            if (!alreadyHandled)
+            // The intersection point, added once and only where another shape contains the point
+            if (!alreadyHandled && intersects)
             {
+                intersectionPoints.Add(point2);
                 point2 = point2*correspondingHighestYIntersect;
                 multipliers.Add(correspondingHighestYIntersect);
 
                 point = point + point2;
             }
 
-            // E.g. point 4.5 inside a shape with top 0.3 returns 1.35, and 0.3 is appended to
-            // multipliers.
+            // E.g. point 4.5 of a shape with top 0.6, inside a shape -10..10 with middle 0 and top
+            // 0.3, returns 4.5 * 0.3 + 7.25 * 0.6 = 5.7, and 0.3 and 0.6 are appended to multipliers.
             return point;
         }
 

@@ -93,9 +93,9 @@ namespace pritatia.FuzzyLogic
             // Entries are appended in row-major order: entry i*5 + j pairs lineDistance[i] with
             // distance[j], matching the rule table, which gives 25 entries when each variable has
             // five sets.
-            for (int i = 0; i < distance.Count; i++)
+            for (int i = 0; i < lineDistance.Count; i++)
             {
-                for (int j = 0; j < lineDistance.Count; j++)
+                for (int j = 0; j < distance.Count; j++)
                 {
                     // A rule fires only if each input lies in its set; a rule that doesn't fire
                     // still appends false and 0 so the indices stay aligned.

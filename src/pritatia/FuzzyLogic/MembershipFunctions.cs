@@ -513,6 +513,8 @@ namespace pritatia.FuzzyLogic
             float maxIntercept = 1;
 
             float interceptPoint = 0;
+            // Set when another shape contains the point; only then is there an intercept to add.
+            bool overlap = false;
 
             // Every other shape is checked. If several contain the point, the last one in list
             // order wins and overwrites mv, maxIntercept and interceptPoint.
@@ -525,7 +527,7 @@ namespace pritatia.FuzzyLogic
                 // border does not count as overlapping it.
                 if (point > finalshape[i].leftBorder.x && point < finalshape[i].rightBorder.x)
                 {
-
+                    overlap = true;
                     mv = finalshape[i].ShapeTop;
 
                     if (finalshape[i].ShapeTop > finalshape[currentIndex].ShapeTop)
@@ -545,8 +547,6 @@ namespace pritatia.FuzzyLogic
                 }
             }
 
-            intersectionPoints.Add(interceptPoint);
-
             // The sample contributes its x value times the weight, and the weight is recorded so
             // DefuzzifyCentroid can divide by the total.
             point = point * mv;
@@ -556,7 +556,7 @@ namespace pritatia.FuzzyLogic
             bool found = false;
 
             // Looks for this intercept among the stored ones; the weighted intercept term below is
-            // added only when the search does not find it.
+            // added, and the intercept stored, only for an overlap whose intercept is not found.
             foreach (float f in intersectionPoints)
             {
                 if (f == interceptPoint)
@@ -566,8 +566,9 @@ namespace pritatia.FuzzyLogic
                 }
             }
 
-            if (!found)
+            if (!found && overlap)
             {
+                intersectionPoints.Add(interceptPoint);
                 interceptPoint = interceptPoint * maxIntercept;
                 multipliers.Add(maxIntercept);
 
