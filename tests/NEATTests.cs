@@ -1,7 +1,7 @@
 /*
  * Tests of the NEAT library the training and brain scenes rest on: the seed population that
- * TrainCompanion builds, mating, mutation and Epoch keeping genomes valid, trait crossover, the
- * controller state NetworkOutput sets, the NEATanalytics file, and an organism saved by NEATDATABASE
+ * TrainCompanion builds, mating, mutation and Epoch keeping genomes valid, the genomes the layout
+ * constructors build, Genesis leaving its genome intact, trait crossover, the controller state NetworkOutput sets, the NEATanalytics file, and an organism saved by NEATDATABASE
  * read back as CompanionNEAT.Start reads a brain. Population, Species and Organism are internal to
  * the scripts, so they are reached by reflection.
  */
@@ -139,6 +139,48 @@ namespace Tests
             Trait mixed = new Trait(new Trait(new float[] { 0.2f, 1, 0, 0, 0, 0.5f }, 2), new Trait(new float[] { 0.4f, 0, 0, 1, 0, 0.5f }, 3));
             Assert.Equal(2, mixed.id);
             Assert.Equal(new float[] { 0.3f, 0.5f, 0, 0.5f, 0, 0.5f }, mixed.Params);
+        }
+
+        [Fact]
+        public void BuiltGenomesHoldEveryNodeTheirGenesUse()
+        {
+            Global.Initialise();
+            // Random layout: 3 inputs, 2 of 4 hidden slots and 2 outputs, every candidate linked.
+            Genome random = new Genome(3, 2, 2, 4, 1, false, 1f);
+            Assert.True(random.Verify());
+            Assert.Equal(4, random.Nodes.Count(n => n.Type == NodeType.Neuron));
+            Assert.Equal(2, random.Genesis3(1).Outputs.Count);
+
+            foreach (GenomeType type in new[] { GenomeType.NoHidden, GenomeType.OneHidden, GenomeType.Connected })
+            {
+                Genome layout = new Genome(3, 2, 2, type);
+                Assert.True(layout.Verify());
+                NNetwork net = layout.Genesis3(0);
+                Assert.Equal(3, net.Inputs.Count);
+                Assert.Equal(2, net.Outputs.Count);
+            }
+        }
+
+        [Fact]
+        public void HandBuiltGenomeBuildsMatesAndGainsASensor()
+        {
+            Global.Initialise();
+            List<Trait> traits = new List<Trait> { new Trait(new float[6], 1) };
+            List<NNode> nodes = new List<NNode> { new NNode(NodeType.Sensor, NodePlacement.Bias, traits, 0, 1),
+                new NNode(NodeType.Sensor, NodePlacement.Input, traits, 0, 2), new NNode(NodeType.Neuron, NodePlacement.Output, traits, 0, 3) };
+            // A gene with no link trait, also listed at both of its nodes.
+            Gene gene = new Gene(nodes[0], nodes[2], 0.5f, false, 1, 0);
+            nodes[2].AddIncoming(gene.GeneLink, nodes[0]);
+            Genome genome = new Genome(traits, nodes, new List<Gene> { gene }, 1);
+
+            genome.Genesis(1);
+            Assert.True(genome.Verify());
+            Assert.True(genome.MateMultipoint(genome.Duplicate(2), 3, 1, 1, false).Verify());
+
+            // The input feeds no output, so it gets its link.
+            float innov = 2;
+            Assert.True(genome.MutateAddSensor(new List<Innovation>(), ref innov));
+            Assert.Contains(genome.Genes, g => g.GeneLink.InNode == nodes[1] && g.GeneLink.OutNode == nodes[2]);
         }
 
         [Fact]

@@ -207,7 +207,7 @@ namespace pritatia.NEAT
             }
 
             //create the HIDDEN nodes
-            for (int i = _in + 1; i < _in + _h; i++)
+            for (int i = _in + 1; i <= _in + _h; i++)
             {
                 NNode hiddenNode = CreateNode(t, NodeType.Neuron, NodePlacement.Hidden, false, i);
                 nodes.Add(hiddenNode);
@@ -217,6 +217,7 @@ namespace pritatia.NEAT
             for (int i = outStart; i <= totalNodes; i++)
             {
                 NNode outputNode = CreateNode(t, NodeType.Neuron, NodePlacement.Output, false, i);
+                nodes.Add(outputNode);
             }
 
             //create the genes
@@ -295,11 +296,6 @@ namespace pritatia.NEAT
             Trait t = Trait.DummyTrait();
             traits.Add(t);
 
-            // totalNodes is taken from _h as passed in, before NoHidden or OneHidden replace _h
-            // below, so the output loop's bound follows the caller's _h while the hidden loop
-            // follows the replaced value.
-            int totalNodes = _in + _h + _out;
-
             if (_type == GenomeType.NoHidden)
             {
                 _h = 0;
@@ -311,8 +307,12 @@ namespace pritatia.NEAT
                 _h = _in * _out;
             }
 
+            // Taken once NoHidden or OneHidden has replaced _h, so the output ids follow the
+            // hidden ones.
+            int totalNodes = _in + _h + _out;
+
             //create the INPUT nodes
-            for (int i = 1; i < _in; i++)
+            for (int i = 1; i <= _in; i++)
             {
                 NNode inputNode = null;
                 if (i < _in)
@@ -329,7 +329,7 @@ namespace pritatia.NEAT
             }
 
             //create the HIDDEN nodes
-            for (int i = _in + 1; i < _in + _h; i++)
+            for (int i = _in + 1; i <= _in + _h; i++)
             {
                 NNode hiddenNode = new NNode(NodeType.Neuron, NodePlacement.Hidden, i);
                 nodes.Add(hiddenNode);
@@ -337,7 +337,7 @@ namespace pritatia.NEAT
             }
 
             //create the OUTPUT nodes
-            for (int i = _in + _h + 1; i < totalNodes; i++)
+            for (int i = _in + _h + 1; i <= totalNodes; i++)
             {
                 NNode outputNode = new NNode(NodeType.Neuron, NodePlacement.Output, i);
                 nodes.Add(outputNode);
@@ -466,7 +466,7 @@ namespace pritatia.NEAT
         {
             if (lastIndex)
                 _initialPlacement = NodePlacement.Bias;
-            return new NNode(NodeType.Sensor, _initialPlacement, _id) { NodeTrait = _trait };
+            return new NNode(_type, _initialPlacement, _id) { NodeTrait = _trait };
         }
 
         /// <summary>
@@ -606,9 +606,10 @@ namespace pritatia.NEAT
             return network;
         }
         /// <summary>
-        /// Builds a network whose fresh nodes take the id, type, derived trait and link lists of
-        /// the genome's nodes, then swaps in gene links and repoints link endpoints at the fresh
-        /// nodes in two passes, tracking WeightMax over input and output nodes only.
+        /// Builds a network whose fresh nodes take the id, type, derived trait and copies of the
+        /// links of the genome's nodes, then swaps in copies of gene links and repoints the copies'
+        /// endpoints at the fresh nodes in two passes, so the genome's own nodes and genes stay as
+        /// they were; WeightMax is tracked over input and output nodes only.
         /// </summary>
         public NNetwork Genesis(int _id)
         {
@@ -623,8 +624,8 @@ namespace pritatia.NEAT
             for (int n = 0; n < nodes.Count; n++)
             {
                 NNode tmpNode = new NNode(nodes[n].Type, nodes[n].id);
-                tmpNode.InLinks = nodes[n].InLinks;
-                tmpNode.OutLinks = nodes[n].OutLinks;
+                tmpNode.InLinks = nodes[n].InLinks.ConvertAll(l => new NLink(l));
+                tmpNode.OutLinks = nodes[n].OutLinks.ConvertAll(l => new NLink(l));
 
                  Trait tmpTrait = nodes[n].NodeTrait;
                 tmpNode.DeriveTrait(tmpTrait);
@@ -642,7 +643,7 @@ namespace pritatia.NEAT
                             {
                                 if (tmpNode.OutLinks[i].InNode.id == g.GeneLink.InNode.id && tmpNode.OutLinks[i].OutNode.id == g.GeneLink.OutNode.id)
                                 {
-                                    tmpNode.OutLinks[i] = g.GeneLink;
+                                    tmpNode.OutLinks[i] = new NLink(g.GeneLink);
                                     curWeight = Mathf.Abs(g.GeneLink.Weight);
                                 }
                             }// WORKAROUND END
@@ -662,7 +663,7 @@ namespace pritatia.NEAT
                             {
                                 if (tmpNode.InLinks[i].InNode.id == g.GeneLink.InNode.id && tmpNode.InLinks[i].OutNode.id == g.GeneLink.OutNode.id)
                                 {
-                                    tmpNode.InLinks[i] = g.GeneLink;
+                                    tmpNode.InLinks[i] = new NLink(g.GeneLink);
                                     curWeight = Mathf.Abs(g.GeneLink.Weight);
                                 }
                             }// WORKAROUND END
@@ -948,12 +949,12 @@ namespace pritatia.NEAT
             }
 
             //the compatibility formula
-            compatibility = (Global.DisJointCoeff * (num_disjoint / 1f) + (Global.ExcessCoeff * (num_excess / 1f)) + (Global.MutDiffCoeff * (total_diff / similar)));
+            compatibility = (Global.DisJointCoeff * (num_disjoint / 1f) + (Global.ExcessCoeff * (num_excess / 1f)) + (Global.MutDiffCoeff * (similar > 0 ? total_diff / similar : 0)));
 
             // The Global coefficients weight the disjoint and excess counts, which enter unscaled
             // since they are divided by 1, and the mean MutationValue difference of matching
-            // genes, total_diff / similar. With coefficients 1, 1 and 0.4, the example above with
-            // a difference of 0.5 scores 2 + 1 + 0.2 = 3.2.
+            // genes, total_diff / similar, or 0 when none match. With coefficients 1, 1 and 0.4,
+            // the example above with a difference of 0.5 scores 2 + 1 + 0.2 = 3.2.
             return compatibility;
         }
         /// <summary>
@@ -1235,7 +1236,7 @@ namespace pritatia.NEAT
                     int traitPosition = 0;
                     if (curGene.GeneLink.LinkTrait == null)
                     {
-                        traitPosition = traits[0].id + 1;
+                        traitPosition = traits[0].id - 1;
                     }
                     else
                     {
@@ -1540,17 +1541,18 @@ namespace pritatia.NEAT
             int outer_end = 0, inner_end = 0, pi1_end = 0;
 
             // crosspoint is drawn with RandInt over 0 to the shorter list's count. In both
-            // branches outer_end and pi1_end are the last index of the longer list and inner_end
-            // that of the shorter: 4 and 6 genes give inner_end 3 and outer_end 5.
+            // branches outer_end and pi1_end are the count of the longer list, one past its last
+            // index, and inner_end that of the shorter: 4 and 6 genes give inner_end 4 and
+            // outer_end 6.
             if (genes.Count < mate.genes.Count)
             {
                 crosspoint = Global.RandInt(0, genes.Count, true);
                 pi1 = new mIterator<Gene>(inner);
                 pi2 = new mIterator<Gene>(outer);
 
-                outer_end = mate.genes.Count - 1;
-                inner_end = genes.Count - 1;
-                pi1_end = mate.genes.Count - 1;
+                outer_end = mate.genes.Count;
+                inner_end = genes.Count;
+                pi1_end = mate.genes.Count;
             }
             else
             {
@@ -1558,17 +1560,20 @@ namespace pritatia.NEAT
                 pi1 = new mIterator<Gene>(outer);
                 pi2 = new mIterator<Gene>(inner);
 
-                outer_end = genes.Count - 1;
-                inner_end = mate.genes.Count - 1;
-                pi1_end = genes.Count - 1;
+                outer_end = genes.Count;
+                inner_end = mate.genes.Count;
+                pi1_end = genes.Count;
             }
+            // Both move onto their first gene without counting, so Index is Current's position.
+            pi1.Iterator.MoveNext();
+            pi2.Iterator.MoveNext();
 
             int count = 0;
             //mate the two
             while (pi2.Index != outer_end)
             {
-                // The walk ends when pi2 reaches the longer list's last index, and once pi1
-                // reaches the shorter list's last index the genes come from pi2 alone; Enabled on
+                // The walk ends when pi2 has passed the longer list's last gene, and once pi1 has
+                // passed the shorter list's last gene the genes come from pi2 alone; Enabled on
                 // the scratch gene is reset each pass as in MateMultipointAvg.
                 avgGene.Enabled = true;
                 
@@ -2044,7 +2049,7 @@ namespace pritatia.NEAT
                     tmpNode.NodeTrait = traits[0];
 
                     newgene1 = new Gene(tmpTrait, newin, tmpNode, 1f, link.Recurrent, curInnov.InnovVal1, 0);
-                    newgene2 = new Gene(tmpTrait, tmpNode, newout, tWeight, link.Recurrent, curInnov.InnovVal2, 0);
+                    newgene2 = new Gene(tmpTrait, tmpNode, newout, tWeight, false, curInnov.InnovVal2, 0);
 
                     done = true;
                 }
@@ -2198,15 +2203,15 @@ namespace pritatia.NEAT
                         curInnov = _innovs[count];
 
                     // No earlier NewLink with the same ids and recurrence: the gene gets
-                    // innovation _curInnov, the first trait and a weight of RandNeg() times
-                    // RandFloat(0, 1); the Innovation records a random trait index with that
-                    // weight, and _curInnov then goes up by 1.
+                    // innovation _curInnov, a random trait and a weight of RandNeg() times
+                    // RandFloat(0, 1); the Innovation records that trait index and weight, and
+                    // _curInnov then goes up by 1.
                     if (count == _innovs.Count)
                     {
                         int traitRand = Global.RandInt(0, traits.Count, true);
 
                         float newWeight = Global.RandNeg() * Global.RandFloat(0, 1);
-                        Gene newGene = new Gene(traits[0], newin_node, newout_node, newWeight, loop_recur, _curInnov, 0);
+                        Gene newGene = new Gene(traits[traitRand], newin_node, newout_node, newWeight, loop_recur, _curInnov, 0);
                         _innovs.Add(new Innovation(newin_node.id, newout_node.id, _curInnov, newWeight, traitRand, false));
                         _curInnov = _curInnov + 1.0f;
 
@@ -2231,7 +2236,7 @@ namespace pritatia.NEAT
             }
            
 
-            return true;
+            return found;
         }
 
         public bool MutateAddSensor(List<Innovation> _innovs, ref float _curInnov)
@@ -2251,16 +2256,15 @@ namespace pritatia.NEAT
                 else if (n.Placement == NodePlacement.Output)
                     out_nodes.Add(n);
             }
-            // outway counts every gene ending at an Output node, whichever sensor it starts from,
-            // so all sensors get the same result: with 3 outputs and 3 such genes, every sensor is
-            // flagged. RemoveSensor is set on the genome's own node objects and is not cleared
-            // here.
+            // outway counts the genes from this sensor to an Output node, so a sensor already
+            // feeding every output is flagged: with 3 outputs and 3 such genes it is left out.
+            // RemoveSensor is set on the genome's own node objects and is not cleared here.
             foreach (NNode inNode in in_nodes)
             {
                 int outway = 0;
                 foreach (Gene gene in genes)
                 {
-                    if (gene.GeneLink.OutNode.Placement == NodePlacement.Output)
+                    if (gene.GeneLink.InNode == inNode && gene.GeneLink.OutNode.Placement == NodePlacement.Output)
                         outway++;
                 }
                 if (outway == out_nodes.Count)
