@@ -88,9 +88,8 @@ namespace pritatia.NEAT {
 		{
 			// Grab a copy of all the inputs (on the network which neuron nodes are considered input.)
 			foreach (NNode n in _network.inputs) {
-				// Only input and output nodes are cloned, and the NNode clone constructor gives
-				// each copy empty link lists. The copy therefore holds no hidden nodes and no
-				// connections. genome and weightMax are not copied.
+				// The NNode clone constructor gives each copy empty link lists; the hidden nodes
+				// and the links are copied below. genome is not copied.
 				NNode copiedNode = new NNode(n);
 				
 				// Update our records
@@ -107,7 +106,26 @@ namespace pritatia.NEAT {
 				outputs.Add(copiedNode);
 			}
 			
+			// Grab a copy of the hidden nodes (those neither input nor output.)
+			foreach (NNode n in _network.nodes) {
+				if (!_network.inputs.Contains(n) && !_network.outputs.Contains(n)) {
+					nodes.Add(new NNode(n));
+				}
+			}
+			
+			// Rebuild every link between the copies of its ends, matched by id as in Genome.Genesis2.
+			foreach (NNode n in _network.nodes) {
+				foreach (NLink l in n.InLinks) {
+					NLink copiedLink = new NLink(l);
+					l.Params.CopyTo(copiedLink.Params, 0);
+					copiedLink.InNode = nodes.Find(c => c.id == l.InNode.id);
+					copiedLink.OutNode = nodes.Find(c => c.id == l.OutNode.id);
+					copiedLink.OutNode.AddIncoming(copiedLink, copiedLink.InNode);
+				}
+			}
+			
 			// Retrieve specific Neural Network policies.
+			this.weightMax = _network.weightMax;
 			this.nodeTotal = _network.nodeTotal;
 			this.linkTotal = _network.linkTotal;
 			this.adaptable = _network.adaptable;
@@ -168,9 +186,8 @@ namespace pritatia.NEAT {
 
 			// Keep activating until every output has been reached (at least one pass.)
 			while (InactiveOut() || !oneTime) {
-				// The second loop below increments ActivationCount on every node in nodes. Outputs
-				// that are in nodes are therefore counted after one pass, and further passes
-				// happen only for outputs that are not in nodes.
+				// The second loop below increments ActivationCount only on non-sensors that got an
+				// active input, so an output reached only through hidden nodes takes further passes.
 				abCount ++;
 				
 				// Failsafe against networks whose outputs never get activated.
@@ -214,26 +231,24 @@ namespace pritatia.NEAT {
 					
 					// Now activate the network
 					foreach (NNode n in nodes) {
-						// The history shifts only for active non-sensors. Inactive nodes keep
-						// their old history while their activation is still recomputed below.
+						// Only non-sensors with an active input are updated and counted, so the
+						// passes go on until signal has reached every output. Sensors keep their
+						// loaded values, and inactive nodes keep their old state.
 						if (n.Type != NodeType.Sensor) {
 							if (n.Active) {
 								n.LastActivation2 = n.LastActivation1;
 								n.LastActivation1 = n.Activation;
+						
+								if (n.Overriden) {
+									n.ActivateOverride();
+								}
+								else {
+									n.Activation = Global.FSigmoid(n.ActiveSum, 4.924273f, 2.4621365f);
+								}
+						
+								n.ActivationCount++;
 							}
 						}
-						
-						// This step and the count increment below apply to every node, sensors
-						// included. A sensor without an override gets the sigmoid of its unchanged
-						// ActiveSum.
-						if (n.Overriden) {
-							n.ActivateOverride();
-						}
-						else {
-							n.Activation = Global.FSigmoid(n.ActiveSum, 4.924273f, 2.4621365f);
-						}
-						
-						n.ActivationCount++;
 					}
 				}
 
@@ -397,8 +412,8 @@ namespace pritatia.NEAT {
 		private int nodeTotal;					// Number of total nodes in the network (will be properly assigned provided the nodes are properly initialized)
 		private int linkTotal;					// Number of total links in the network (all neural links from input to output stemming from a genome.)
 		/// <summary>
-		/// Read by Activate as the ceiling passed to Hebbian. It defaults to 0 and none of the
-		/// constructors set it.
+		/// Read by Activate as the ceiling passed to Hebbian. It defaults to 0, and of the
+		/// constructors only the copy constructor sets it.
 		/// </summary>
 		private float weightMax;				// Maximum weight of all links in network (something every neural network must be provided by the genome upon construction.)
 		private bool adaptable;					// Is the network allowed to rewire it's own links? Used if a hebbian or similar learning algorithm is applied to links in this

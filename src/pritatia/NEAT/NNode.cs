@@ -144,7 +144,7 @@ namespace pritatia.NEAT {
 		/// <summary>
 		/// GetActivation and GetLastActivation return 0 while this is 0. NNetwork.InactiveOut also
 		/// treats an output as not yet reached while it is 0. LoadSensor and each Activate pass
-		/// increment it, and a flush resets it to 0.
+		/// that finds an active input increment it, and a flush resets it to 0.
 		/// </summary>
 		protected int activationCount;					// Used to allow nodes to deactivate and be tracked for output purposes (needed for outdated Node values so that weighted sums are more accurate in networks which have excess nodes with no incoming connections.)
 		/// <summary>
@@ -414,7 +414,7 @@ namespace pritatia.NEAT {
 					return 0;
 				}
 			}
-			set { activation = value; }
+			set { lastActivation1 = value; }
 		}
 
 		public bool Overriden {

@@ -65,7 +65,7 @@ namespace pritatia.NEAT {
 			// Fill the organism accordingly.
 			genotype = new Genome(_org.genotype);
 			// This goes through NNetwork's copy constructor, so the copied phenotype holds clones
-			// of the source's input and output nodes only, without links.
+			// of all the source's nodes and links.
 			phenotype = new NNetwork(_org.phenotype);
 			// The species is shared, not copied, so the copy and the source point at the same
 			// Species object.

@@ -799,7 +799,6 @@ namespace pritatia.NEAT
             {
                 s.RemoveOrganism(worstOrganism);
                 this.organisms.Remove(worstOrganism);
-                worstOrganism = null;
 
                 // An emptied species is dropped from the list. Otherwise its estimated average is
                 // recomputed without the removed member.

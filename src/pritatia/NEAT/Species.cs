@@ -326,13 +326,13 @@ namespace pritatia.NEAT
                     {
                         prevSpecies = this;
 
-                        // Up to 5 draws try to land on another species. A Gaussian value is
-                        // divided by 4, capped at 1, scaled over the best-first sorted list and
-                        // rounded, so low indexes (the fitter species) come up most. Example: 5
-                        // species and a value of 0.3 give floor(0.3 × 4 + 0.5) = 1. The father is
-                        // the first member of the chosen species.
+                        // Up to 5 draws try to land on another species. A Gaussian value's
+                        // magnitude is divided by 4, capped at 1, scaled over the best-first
+                        // sorted list and rounded, so low indexes (the fitter species) come up
+                        // most. Example: 5 species and a value of 0.3 give floor(0.3 × 4 + 0.5) =
+                        // 1. The father is the first member of the chosen species.
                         for (int count = 0; (prevSpecies == this) && (count < 5); count++) {
-                            float sp = Global.GaussRand() / 4;
+                            float sp = Mathf.Abs(Global.GaussRand()) / 4;
                             if (sp > 1)
                             {
                                 sp = 1;

@@ -1,8 +1,7 @@
 /*
  * Wraps a single enumerator with a running index so callers can step through a collection with ++
- * and read Current and Index. The enumerator and the index are static fields, so every mIterator
- * of the same T shares them. Constructing any new instance replaces the enumerator and sets the
- * index back to 0 for all of them.
+ * and read Current and Index. Each instance keeps its own enumerator and index, so several can walk
+ * different lists at the same time.
  */
 using UnityEngine;
 using System;
@@ -16,19 +15,19 @@ namespace pritatia.NEAT {
     /// </summary>
     public class mIterator<T> {
 
-        private static IEnumerator<T> iterator;
-        private static int index;
+        private IEnumerator<T> iterator;
+        private int index;
 
         public mIterator(IEnumerable<T> _enumerable)
         {
-            mIterator<T>.iterator = _enumerable.GetEnumerator();
-            mIterator<T>.index = 0;
+            this.iterator = _enumerable.GetEnumerator();
+            this.index = 0;
         }
 
         public mIterator(List<T> _list)
         {
-            mIterator<T>.iterator = _list.GetEnumerator();
-            mIterator<T>.index = 0;
+            this.iterator = _list.GetEnumerator();
+            this.index = 0;
         }
 
         public void Reset() {
@@ -36,17 +35,17 @@ namespace pritatia.NEAT {
         }
 
         public T Current {
-            get { return mIterator<T>.iterator.Current; }
+            get { return this.iterator.Current; }
         }
 
         public IEnumerator<T> Iterator {
-            get { return mIterator<T>.iterator; }
-            set { mIterator<T>.iterator = value; }
+            get { return this.iterator; }
+            set { this.iterator = value; }
         }
 
         public int Index {
-            get { return mIterator<T>.index; }
-            set { mIterator<T>.index = value; }
+            get { return this.index; }
+            set { this.index = value; }
         }
 
         /// <summary>
