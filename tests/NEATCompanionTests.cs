@@ -1,7 +1,8 @@
 /*
  * Tests of the NEAT companion's jobs through the scenes as the player program builds them: single
- * training, group training and a shipped brain played in observeSceneNEAT; then the weight
- * mutation that every offspring rests on. Files are written under a fresh temporary folder (TempCwd).
+ * training, group training (also when Epoch resizes the population) and a shipped brain played in
+ * observeSceneNEAT, with its round statistics; then the weight mutation that every offspring rests
+ * on. Files are written under a fresh temporary folder (TempCwd).
  */
 using System;
 using System.IO;
@@ -105,6 +106,55 @@ namespace Tests
             string analytics = File.ReadAllText(Files("Assets/NEATAnalytics/Organism Analysis", Player.ScenesNEAT.Brain + "_Analytics*.txt").Single());
             Assert.Contains("Generation: 0 Organism: 0 ---", analytics);
             Assert.Contains("Organism Averages over 1 iterations", analytics);
+        }
+
+        [Fact]
+        public void RoundStatisticsTakeOnlyClearedWavesAndFinishedRounds()
+        {
+            SceneRunner run = new SceneRunner("observeSceneNEAT").Play(60);
+            RoundSystem.Wave first = UnityEngine.Object.FindObjectOfType<RoundSystem>().CurrentRound.CurrentWave;
+            for (int i = 0; i < first.Slain.Length; i++) first.Slain[i] = true;
+            run.Play(2);
+
+            CompanionData data = SceneRunner.Find<CompanionNEAT>("CompanionNEAT").Data;
+            data.Evaluate();
+            Assert.Equal(1, data.Waves);
+            Assert.Equal(0, data.Rounds);
+            // Neither the later waves, not yet reached, nor round 1, still going, have a time yet.
+            Assert.Equal(first.Timer, data.BestWaveTime);
+            Assert.Equal(0f, data.BestRoundTime);
+        }
+
+        [Fact]
+        public void GroupTrainingGoesOnWhenEpochResizesThePopulation()
+        {
+            // Four organisms breed 2 (fewer than the companions) or 4 (one each, not
+            // Global.PopulationSize) in async mode, and 5 in lockstep mode; with DropOffAge -5
+            // Epoch takes the population as stagnant and breeds Global.PopulationSize.
+            try
+            {
+                foreach (int[] c in new[] { new[] { 1, 2, 0, 2 }, new[] { 1, 20, 0, 4 }, new[] { 0, 5, 1, 5 } })
+                {
+                    SceneRunner run = new SceneRunner("trainingSceneNEAT(group)(Async)");
+                    TrainCompanionGroup group = UnityEngine.Object.FindObjectOfType<TrainCompanionGroup>();
+                    group.asyncTraining = c[0] == 1;
+                    group.overridePopCount = 4;
+                    run.Play(1);
+                    Global.PopulationSize = c[1];
+                    Global.DropOffAge = c[1] == 20 ? 2 : -5;
+                    foreach (CompanionNEAT companion in UnityEngine.Object.FindObjectsOfType<CompanionNEAT>()) companion.health = 0;
+                    run.Play(4);
+                    Assert.DoesNotContain("Exception", run.Log);
+                    // New organisms play from the first frame; in lockstep the fifth, with no
+                    // companion, is passed over.
+                    Assert.StartsWith("Generation: 1\n", SceneRunner.Find<UnityEngine.UI.Text>("GroupTrainingText").text);
+                    Assert.Contains("Organisms Evaluated: " + c[2] + "/" + c[3], SceneRunner.Find<UnityEngine.UI.Text>("GroupTrainingText").text);
+                }
+            }
+            finally
+            {
+                Global.Initialise();
+            }
         }
 
         [Fact]

@@ -145,9 +145,7 @@ namespace pritatia.NEAT
                 avgLOFTime += data.LOFtime;
                 avgDeadLockedTime += data.deadlockedTime;
                 avgWaveTime += data.averageWaveTime;
-                avgRoundTime += data.averageRoundTime;
                 avgBestWaveTime += data.bestWaveTime;
-                avgBestRoundTime += data.bestRoundTime;
                 avgAccuracy += data.accuracy;
                 avgDamageDealt += data.damageDealt;
                 avgDamageTaken += data.damageTaken;
@@ -158,9 +156,12 @@ namespace pritatia.NEAT
                 avgWaves += data.waves;
 
                 // Counts the runs with at least one round or wave; the time averages below divide
-                // by these counts rather than by the number of runs.
+                // by these counts rather than by the number of runs, so round times are summed
+                // only for the runs counted.
                 if(data.rounds > 0)
                 {
+                    avgRoundTime += data.averageRoundTime;
+                    avgBestRoundTime += data.bestRoundTime;
                     updatedCountRound++;
                 }
 
@@ -417,20 +418,22 @@ namespace pritatia.NEAT
                 List<float> waveTimes = new List<float>();
                 List<float> roundTimes = new List<float>();
 
-                // Every round in the list contributes its timer, and each round's waves are
-                // enumerated directly from the Round.
+                // Only finished rounds and defeated waves contribute their timers: the round in
+                // progress holds a partial timer, and its waves not yet reached hold 0.
                 foreach (RoundSystem.Round round in rounds)
                 {
-                    roundTimes.Add(round.Timer);
+                    if (round.Finished) { roundTimes.Add(round.Timer); }
 
                     foreach (RoundSystem.Wave wave in round)
                     {
-                        waveTimes.Add(wave.Timer);
+                        if (wave.Defeated()) { waveTimes.Add(wave.Timer); }
                     }
                 }
 
                 FindAverageAndBest(waveTimes, ref averageWaveTime, ref bestWaveTime);
-                FindAverageAndBest(roundTimes, ref averageRoundTime, ref bestRoundTime);
+                // With no round finished yet the round statistics are zeroed, as with no wave.
+                if (roundTimes.Count > 0) { FindAverageAndBest(roundTimes, ref averageRoundTime, ref bestRoundTime); }
+                else { averageRoundTime = 0f; bestRoundTime = 0f; }
             }
             else
             {

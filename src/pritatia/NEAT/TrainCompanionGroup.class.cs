@@ -229,6 +229,9 @@ namespace pritatia.NEAT
                 // Evaluated organisms are skipped, so their dead companions stay idle until the
                 // whole generation finishes.
                 if (evaluated[i]) { continue; }
+                // An organism past the last companion, once Epoch has grown the population, has
+                // no companion to play it, so it is passed over unscored.
+                if (i >= companions.Count) { evaluated[i] = true; continue; }
 
                 Organism org = population.Organisms[i];
 
@@ -361,9 +364,10 @@ namespace pritatia.NEAT
             if (asyncTraining)
             {
                 // Rebuilds the pairings from scratch: companion i takes organism i again, and
-                // lastOrgIndex restarts at the companion count.
+                // lastOrgIndex restarts at the number paired. With fewer organisms than companions
+                // the surplus companions stay unpaired, as ResetCompanions left them.
                 companionsAsync.Clear();
-                for (int i = 0; i < companions.Count; i++)
+                for (int i = 0; i < companions.Count && i < population.Organisms.Count; i++)
                 {
                     companionsAsync.Add(new AsyncCompanion(companions[i], population.Organisms[i], i));
                 }
@@ -410,9 +414,9 @@ namespace pritatia.NEAT
         /// </summary>
         void ResetCompanions()
         {
-            // Full-size population: every companion is reset and the play flag is pushed to the
-            // round systems again.
-            if (population.Organisms.Count == Global.PopulationSize)
+            // Full-size population, or one organism per companion: every companion is reset and
+            // the play flag is pushed to the round systems again.
+            if (population.Organisms.Count == Global.PopulationSize || population.Organisms.Count == companions.Count)
             {
                 foreach (CompanionNEAT comp in companions)
                 {
@@ -424,10 +428,9 @@ namespace pritatia.NEAT
             else if (population.Organisms.Count != companions.Count) // Companions are inactive
             {
                 // Reached when the population size differs from both Global.PopulationSize and the
-                // companion count. When it equals the companion count but not
-                // Global.PopulationSize, no companion is reset here; only enemies and fireballs
-                // are cleared.
-                if (!asyncTraining)
+                // companion count. A lockstep population larger than the companion count is
+                // handled as in async mode below.
+                if (!asyncTraining && population.Organisms.Count < companions.Count)
                 {
                     // The first companions, one per organism, are reset normally, and the surplus
                     // is reset with true; e.g. 5 organisms and 6 companions leaves companion 5
@@ -445,8 +448,8 @@ namespace pritatia.NEAT
                 else
                 {
                     // With fewer organisms than companions, the surplus is treated the same way;
-                    // with more, every companion is reset, since the companions take turns through
-                    // the population.
+                    // with more, every companion is reset, since in async mode the companions take
+                    // turns through the population and in lockstep mode each plays its own.
                     if (population.Organisms.Count < companions.Count)
                     {
                         for (int i = 0; i < population.Organisms.Count; i++)
