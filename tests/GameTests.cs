@@ -1,7 +1,7 @@
 /*
  * The player program's scenes as the start command runs them, from a copy of the project's
- * Assets (TempCwd): the player, the rounds, GameMaster's keys, the menu, the sample controls and
- * the Hopfield grid.
+ * Assets (TempCwd): the player, the enemies, the rounds, GameMaster's keys, the menu, the sample
+ * controls, the NEAT companion's sensory rays and the Hopfield grid.
  */
 using pritatia.game;
 using pritatia.NEAT;
@@ -155,11 +155,16 @@ namespace Tests
         public void SlainEnemiesTurnDeadLeaveACloudAndAreDestroyed()
         {
             SceneRunner run = PlayerAlone();
+            CompanionView view = SceneRunner.Find<Companion>("Companion").GetComponentInChildren<CompanionView>();
             Enemy enemy = PlaceEnemy(run, EnemyTypes.Heavy, new Vector3(0, 0, 10));
+            // One more lives behind the companion's view, so the view's lists are not simply cleared.
+            PlaceEnemy(run, EnemyTypes.Common, new Vector3(0, 0, -10));
             run.Play(1);
+            Assert.Same(enemy, view.Closest);
             enemy.health = 0;
             run.Play(2);
             Assert.Equal(LayerMask.NameToLayer("Enemy_DEAD"), enemy.gameObject.layer);
+            Assert.Null(view.Closest);
             int clouds = 0;
             for (int i = 0; i < 160 && enemy != null; i++)
             {
@@ -179,6 +184,40 @@ namespace Tests
             Assert.InRange(boost.Boost, 9f, 10f);
             run.Play(2, "5:Alpha5");
             Assert.Equal(0f, boost.Boost);
+            // A boost started while the last one's trail fades keeps its trail whole.
+            TrailRenderer trail = boost.GetComponentInChildren<TrailRenderer>();
+            run.Play(70, "10:Alpha6");
+            Assert.True(trail.enabled);
+            Assert.Equal(1f, trail.startWidth);
+        }
+
+        [Fact]
+        public void EnemiesTargetThePlayerWhenNoCompanionIsInTheScene()
+        {
+            SceneRunner run = PlayerAlone();
+            GameObject.Find("Companion").name = "Away";
+            for (int i = 0; i < 4; i++) PlaceEnemy(run, EnemyTypes.Common, new Vector3(3 * i, 0, 10));
+            run.Play(2);
+            foreach (Enemy enemy in Object.FindObjectsOfType<Enemy>())
+                Assert.Equal(GameObject.Find("Player").transform, enemy.Target);
+        }
+
+        [Fact]
+        public void NEATSensoryRaysRunFromTheCompanionFarFromTheOrigin()
+        {
+            SceneRunner run = new SceneRunner("observeSceneNEAT").Play(2);
+            pritatia.game.CompanionNEAT neat = SceneRunner.Find<pritatia.game.CompanionNEAT>("CompanionNEAT");
+            // Beside its own sweep, a divided one over an odd count of sensors.
+            CompanionSensory divided = new GameObject("Divided").AddComponent<CompanionSensory>();
+            divided.companion = neat;
+            divided.raysParent = new GameObject("DividedRays");
+            divided.Initialise(7, true);
+            neat.transform.position = new Vector3(5000, 1, 5000);
+            run.Play(2);
+            Assert.DoesNotContain("Exception", run.Log);
+            LineRenderer[] lines = System.Array.FindAll(Object.FindObjectsOfType<LineRenderer>(), line => line.name.Contains("SensorLine_"));
+            Assert.Equal(12, lines.Length);
+            foreach (LineRenderer line in lines) Assert.Equal(1000f, Vector3.Distance(line.positions[0], line.positions[1]), 1);
         }
 
         [Fact]

@@ -167,7 +167,7 @@ namespace pritatia.game
                     break;
                 }
 
-                rayPoint = (Quaternion.Euler(0, y, 0) * origin.transform.forward).normalized * castDistance;
+                rayPoint = origPos + (Quaternion.Euler(0, y, 0) * origin.transform.forward).normalized * castDistance;
 
                 if (Physics.Linecast(origPos, rayPoint, out this.hit, this.mask))
                 {
@@ -211,11 +211,11 @@ namespace pritatia.game
             {
                 for (int y = startAngle; y < endAngle; y += segAngle)
                 {
-                    if (i >= this.hits.Length)
+                    if (i >= (j + 1) * (this.segments / 2))
                     {
                         break;
                     }
-                    rayPoint = (Quaternion.Euler(0, y, 0) * origin.transform.forward).normalized * castDistance;
+                    rayPoint = origPos + (Quaternion.Euler(0, y, 0) * origin.transform.forward).normalized * castDistance;
 
                     if (Physics.Linecast(origPos, rayPoint, out hit, temp))
                     {

@@ -55,7 +55,7 @@ namespace pritatia.game
         private EnemyThreat FindClosestEnemy()
         {
             EnemyThreat closest = null;
-            if (this.seenThreats.Count == 1)
+            if (this.seenThreats.Count == 1 && !this.seenThreats[0].Enemy.Dead)
             {
                 closest = this.seenThreats[0];
             }

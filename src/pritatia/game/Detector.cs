@@ -22,11 +22,6 @@ namespace pritatia.game
                 detectedFlag = true;
                 detect.playerDetected = true;
             }
-            else
-            {
-                detectedFlag = false;
-                detect.playerDetected = false;
-            }
 
         }
         private void OnTriggerEnter(Collider other)

@@ -159,7 +159,7 @@ namespace pritatia.game
                 }
                 else
                 {
-                    if (companion == null)
+                    if (companion == null && neat != null)
                     {
                         int randNum = UnityEngine.Random.Range(0, 2);
                         if (randNum == 0)
@@ -171,7 +171,7 @@ namespace pritatia.game
                             target = player.transform;
                         }
                     }
-                    else if (neat == null)
+                    else if (companion != null)
                     {
                         int randNum = UnityEngine.Random.Range(0, 2);
                         if (randNum == 0)

@@ -60,6 +60,9 @@ namespace pritatia.game
         public void StartBoost(float _boost, float _duration = 4)
         {
             pSystem.Play();
+            // A fade still running from the last boost is stopped, and the width it took restored.
+            StopAllCoroutines();
+            trail.startWidth = trailWidths.x;
             trail.enabled = true;
 
             boostEnabled = true;

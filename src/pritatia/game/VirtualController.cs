@@ -316,13 +316,13 @@ namespace pritatia.game
                 float horizAxis = 0.0f;
                 float vertAxis = 0.0f;
 
-                if (buttons[(int)ButtonType.Left] == ButtonState.Pressed || buttons[(int)ButtonType.Left] == ButtonState.Neutral)
+                if (buttons[(int)ButtonType.Left] == ButtonState.Pressed || buttons[(int)ButtonType.Left] == ButtonState.Down)
                     horizAxis -= 1;
-                if (buttons[(int)ButtonType.Right] == ButtonState.Pressed || buttons[(int)ButtonType.Right] == ButtonState.Neutral)
+                if (buttons[(int)ButtonType.Right] == ButtonState.Pressed || buttons[(int)ButtonType.Right] == ButtonState.Down)
                     horizAxis += 1;
-                if (buttons[(int)ButtonType.Up] == ButtonState.Pressed || buttons[(int)ButtonType.Up] == ButtonState.Neutral)
+                if (buttons[(int)ButtonType.Up] == ButtonState.Pressed || buttons[(int)ButtonType.Up] == ButtonState.Down)
                     vertAxis += 1;
-                if (buttons[(int)ButtonType.Down] == ButtonState.Pressed || buttons[(int)ButtonType.Down] == ButtonState.Neutral)
+                if (buttons[(int)ButtonType.Down] == ButtonState.Pressed || buttons[(int)ButtonType.Down] == ButtonState.Down)
                     vertAxis -= 1;
 
                 virtualKeypad = new Vector2(horizAxis, vertAxis);
