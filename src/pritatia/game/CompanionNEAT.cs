@@ -488,6 +488,7 @@ namespace pritatia.game
             }
             else
             {
+                this.mLine.GetComponent<LineRenderer>().SetPosition(0, this.transform.position);
                 this.mLine.GetComponent<LineRenderer>().SetPosition(1, this.transform.position);
             }
         }

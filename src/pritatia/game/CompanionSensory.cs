@@ -121,7 +121,7 @@ namespace pritatia.game
                     {
                         GameObject Line = Lines.CreateLine(Vector3.zero, Vector3.zero, col, col.a, 0.2f);
                         Line.name = panelName + i;
-                        Line.transform.parent = this.transform;
+                        Line.transform.parent = this.raysParent.transform;
                         this.visuals.Add(Line);
                     }
                     panelName = "TerrainSensorLine_";

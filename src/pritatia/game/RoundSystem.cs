@@ -130,6 +130,7 @@ namespace pritatia.game
             transitioning = false;
 
             UI.roundText.text = string.Empty;
+            UI.roundTextPulse.isEnabled = true;
             List<Enemy> temp = new List<Enemy>();
             foreach (EnemySpawner spawner in spawners)
             {
@@ -550,7 +551,7 @@ namespace pritatia.game
                         ++wavesPassed;
                         mb.StartCoroutine(NextWave(UI));
                     }
-                    else
+                    else if (!transition)
                         current.Timer += Time.deltaTime;
 
                     if (!transition)
