@@ -1,8 +1,9 @@
 /*
  * Tests of the NEAT library the training and brain scenes rest on: the seed population that
  * TrainCompanion builds, mating, mutation and Epoch keeping genomes valid, the genomes the layout
- * constructors build, Genesis leaving its genome intact, trait crossover, the controller state NetworkOutput sets, the NEATanalytics file, and an organism saved by NEATDATABASE
- * read back as CompanionNEAT.Start reads a brain. Population, Species and Organism are internal to
+ * constructors build, Genesis leaving its genome intact, trait crossover, the controller state
+ * NetworkOutput sets, the NEATanalytics file, and an organism saved by NEATDATABASE read back as
+ * CompanionNEAT.Start reads a brain. Population, Species and Organism are internal to
  * the scripts, so they are reached by reflection.
  */
 using System.Collections;
@@ -176,6 +177,9 @@ namespace Tests
             genome.Genesis(1);
             Assert.True(genome.Verify());
             Assert.True(genome.MateMultipoint(genome.Duplicate(2), 3, 1, 1, false).Verify());
+            Genome single = genome.MateSinglePoint(genome.Duplicate(2), 4);
+            Assert.True(single.Verify());
+            Assert.Single(single.Genes);
 
             // The input feeds no output, so it gets its link.
             float innov = 2;
