@@ -151,22 +151,22 @@ namespace pritatia.NEAT
         /// </summary>
         /// <param name="_in">The number of input nodes</param>
         /// <param name="_out">The number of output nodes</param>
-        /// <param name="_h">The number of hidden nodes</param>
-        /// <param name="_hmax">The max hidden nodes</param>
+        /// <param name="_hidden">The number of hidden nodes</param>
+        /// <param name="_hiddenMax">The max hidden nodes</param>
         /// <param name="_id">The ID of the genome</param>
         /// <param name="_recurrent">Is the network recurrent?</param>
         /// <param name="_linkProb">% chance of a link being created</param>
-        public Genome(int _in, int _out, int _h, int _hmax, int _id, bool _recurrent, float _linkProb)
+        public Genome(int _in, int _out, int _hidden, int _hiddenMax, int _id, bool _recurrent, float _linkProb)
         {
-            // Node ids follow the order inputs, hidden, outputs, with _hmax slots reserved for
-            // hidden nodes. For example _in 3, _out 2, _h 2 and _hmax 4 give totalNodes 9, 81
+            // Node ids follow the order inputs, hidden, outputs, with _hiddenMax slots reserved for
+            // hidden nodes. For example _in 3, _out 2, _hidden 2 and _hiddenMax 4 give totalNodes 9, 81
             // candidate connections, matrixRow 5 and outStart 8, so ids 8 and 9 are the output
             // slots and ids 6 and 7 are hidden slots left out of the matrix.
-            int totalNodes = _in + _out + _hmax;
+            int totalNodes = _in + _out + _hiddenMax;
             // One candidate per ordered pair of node ids, laid out as a totalNodes by totalNodes
             // matrix.
             int maxGenes = totalNodes * totalNodes; // N ^ 2
-            int matrixRow = _in + _h;
+            int matrixRow = _in + _hidden;
             bool[] newGenes = new bool[maxGenes];
             int outStart = totalNodes - _out + 1;
 
@@ -207,7 +207,7 @@ namespace pritatia.NEAT
             }
 
             //create the HIDDEN nodes
-            for (int i = _in + 1; i <= _in + _h; i++)
+            for (int i = _in + 1; i <= _in + _hidden; i++)
             {
                 NNode hiddenNode = CreateNode(t, NodeType.Neuron, NodePlacement.Hidden, false, i);
                 nodes.Add(hiddenNode);
@@ -282,9 +282,9 @@ namespace pritatia.NEAT
         /// </summary>
         /// <param name="_in">The number of input nodes</param>
         /// <param name="_out">The number of output nodes</param>
-        /// <param name="_h">The number of hidden nodes</param>
+        /// <param name="_hidden">The number of hidden nodes</param>
         /// <param name="_type">The layout of the genome</param>
-        public Genome(int _in, int _out, int _h, GenomeType _type)
+        public Genome(int _in, int _out, int _hidden, GenomeType _type)
         {
             // Lists of the nodes by role, handed to the layout builder chosen by _type.
             List<NNode> inputNodes = new List<NNode>();
@@ -298,18 +298,18 @@ namespace pritatia.NEAT
 
             if (_type == GenomeType.NoHidden)
             {
-                _h = 0;
+                _hidden = 0;
             }
             else if (_type == GenomeType.OneHidden)
             {
                 // OneHiddenGenome uses a fresh hidden node for every input-output pair, so the
                 // hidden count is set to their product; 3 inputs and 2 outputs ask for 6.
-                _h = _in * _out;
+                _hidden = _in * _out;
             }
 
-            // Taken once NoHidden or OneHidden has replaced _h, so the output ids follow the
+            // Taken once NoHidden or OneHidden has replaced _hidden, so the output ids follow the
             // hidden ones.
-            int totalNodes = _in + _h + _out;
+            int totalNodes = _in + _hidden + _out;
 
             //create the INPUT nodes
             for (int i = 1; i <= _in; i++)
@@ -329,7 +329,7 @@ namespace pritatia.NEAT
             }
 
             //create the HIDDEN nodes
-            for (int i = _in + 1; i <= _in + _h; i++)
+            for (int i = _in + 1; i <= _in + _hidden; i++)
             {
                 NNode hiddenNode = new NNode(NodeType.Neuron, NodePlacement.Hidden, i);
                 nodes.Add(hiddenNode);
@@ -337,7 +337,7 @@ namespace pritatia.NEAT
             }
 
             //create the OUTPUT nodes
-            for (int i = _in + _h + 1; i <= totalNodes; i++)
+            for (int i = _in + _hidden + 1; i <= totalNodes; i++)
             {
                 NNode outputNode = new NNode(NodeType.Neuron, NodePlacement.Output, i);
                 nodes.Add(outputNode);
