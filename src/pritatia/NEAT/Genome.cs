@@ -1533,36 +1533,36 @@ namespace pritatia.NEAT
 
             avgGene = new Gene(null, null, null, 0, false, 0, 0);
 
-            // inner always names this genome's genes and outer the mate's; pi1 takes the shorter
+            // ownGenes always names this genome's genes and mateGenes the mate's; pi1 takes the shorter
             // list and pi2 the longer, whichever parent owns them.
-            IEnumerable<Gene> inner = genes, outer = mate.genes;
+            IEnumerable<Gene> ownGenes = genes, mateGenes = mate.genes;
             mIterator<Gene> pi1, pi2;
 
-            int outer_end = 0, inner_end = 0, pi1_end = 0;
+            int longerEnd = 0, shorterEnd = 0, pi2End = 0;
 
             // crosspoint is drawn with RandInt over 0 to the shorter list's count. In both
-            // branches outer_end and pi1_end are the count of the longer list, one past its last
-            // index, and inner_end that of the shorter: 4 and 6 genes give inner_end 4 and
-            // outer_end 6.
+            // branches longerEnd and pi2End are the count of the longer list, one past its last
+            // index, and shorterEnd that of the shorter: 4 and 6 genes give shorterEnd 4 and
+            // longerEnd 6.
             if (genes.Count < mate.genes.Count)
             {
                 crosspoint = Global.RandInt(0, genes.Count, true);
-                pi1 = new mIterator<Gene>(inner);
-                pi2 = new mIterator<Gene>(outer);
+                pi1 = new mIterator<Gene>(ownGenes);
+                pi2 = new mIterator<Gene>(mateGenes);
 
-                outer_end = mate.genes.Count;
-                inner_end = genes.Count;
-                pi1_end = mate.genes.Count;
+                longerEnd = mate.genes.Count;
+                shorterEnd = genes.Count;
+                pi2End = mate.genes.Count;
             }
             else
             {
                 crosspoint = Global.RandInt(0, mate.genes.Count, true);
-                pi1 = new mIterator<Gene>(outer);
-                pi2 = new mIterator<Gene>(inner);
+                pi1 = new mIterator<Gene>(mateGenes);
+                pi2 = new mIterator<Gene>(ownGenes);
 
-                outer_end = genes.Count;
-                inner_end = mate.genes.Count;
-                pi1_end = genes.Count;
+                longerEnd = genes.Count;
+                shorterEnd = mate.genes.Count;
+                pi2End = genes.Count;
             }
             // Both move onto their first gene without counting, so Index is Current's position.
             pi1.Iterator.MoveNext();
@@ -1570,7 +1570,7 @@ namespace pritatia.NEAT
 
             int count = 0;
             //mate the two
-            while (pi2.Index != outer_end)
+            while (pi2.Index != longerEnd)
             {
                 // The walk ends when pi2 has passed the longer list's last gene, and once pi1 has
                 // passed the shorter list's last gene the genes come from pi2 alone; Enabled on
@@ -1578,12 +1578,12 @@ namespace pritatia.NEAT
                 avgGene.Enabled = true;
                 
                 //this is done by default excluding later changes
-                if (pi1.Index == inner_end)
+                if (pi1.Index == shorterEnd)
                 {
                     mom_gene = pi2.Iterator.Current;
                     pi2++;
                 }
-                else if (pi2.Index == pi1_end)
+                else if (pi2.Index == pi2End)
                 {
                     mom_gene = pi1.Iterator.Current;
                     pi1++;
