@@ -1298,7 +1298,7 @@ namespace pritatia.NEAT
             NNode inode = null;
             NNode onode = null;
             Gene avgGene = null;
-            Gene mom_gene = null;
+            Gene chosenGene = null;
             
             bool mom_is_better_fit = false;
             int mateCounter = 0;
@@ -1360,14 +1360,14 @@ namespace pritatia.NEAT
                 bool skip = false;
                 if (i_count == genes.Count)
                 {
-                    mom_gene = mate.genes[j_count];
+                    chosenGene = mate.genes[j_count];
                     j_count++;
                     if (mom_is_better_fit)
                         skip = true;
                 }
                 else if (j_count == mate.genes.Count)
                 {
-                    mom_gene = genes[i_count];
+                    chosenGene = genes[i_count];
                     i_count++;
                     if (!mom_is_better_fit)
                         skip = true;
@@ -1416,20 +1416,20 @@ namespace pritatia.NEAT
                                 avgGene.Enabled = false;
                             //75% of the time, disable
                         }
-                        mom_gene = avgGene;
+                        chosenGene = avgGene;
                         i_count++;
                         j_count++;
                     }
                     else if (tmpInnov1 < tmpInnov2)
                     {
-                        mom_gene = genes[i_count];
+                        chosenGene = genes[i_count];
                         i_count++;
                         if (!mom_is_better_fit)
                             skip = true;
                     }
                     else if (tmpInnov1 > tmpInnov2)
                     {
-                        mom_gene = mate.genes[j_count];
+                        chosenGene = mate.genes[j_count];
                         j_count++;
                         if (mom_is_better_fit)
                             skip = true;
@@ -1445,16 +1445,16 @@ namespace pritatia.NEAT
                     {
                         if (
                             //A match exists where In and Out are equal and recurrent is the same
-                            (tmpGene.GeneLink.InNode.id == mom_gene.GeneLink.InNode.id &&
-                            tmpGene.GeneLink.OutNode.id == mom_gene.GeneLink.OutNode.id &&
-                            tmpGene.GeneLink.Recurrent == mom_gene.GeneLink.Recurrent)                          
+                            (tmpGene.GeneLink.InNode.id == chosenGene.GeneLink.InNode.id &&
+                            tmpGene.GeneLink.OutNode.id == chosenGene.GeneLink.OutNode.id &&
+                            tmpGene.GeneLink.Recurrent == chosenGene.GeneLink.Recurrent)                          
                             ||
                             //-OR-
 
                             //A match exists where In and Out are reversed and the gene being added is not recurrent
                             //and the gene existing in the pool is not recurrent
-                            (tmpGene.GeneLink.OutNode.id == mom_gene.GeneLink.InNode.id &&
-                            tmpGene.GeneLink.InNode.id == mom_gene.GeneLink.OutNode.id && !tmpGene.GeneLink.Recurrent && !mom_gene.GeneLink.Recurrent))
+                            (tmpGene.GeneLink.OutNode.id == chosenGene.GeneLink.InNode.id &&
+                            tmpGene.GeneLink.InNode.id == chosenGene.GeneLink.OutNode.id && !tmpGene.GeneLink.Recurrent && !chosenGene.GeneLink.Recurrent))
                         {
                             skip = true;
                             break;
@@ -1466,7 +1466,7 @@ namespace pritatia.NEAT
                 if (!skip)
                 {
                     traitPosition = 0;
-                    if (mom_gene.GeneLink.LinkTrait == null)
+                    if (chosenGene.GeneLink.LinkTrait == null)
                     {
                         // A gene with no link trait takes index traits[0].id - 1, which is 0 when
                         // the first trait id is 1; otherwise the offset from the first trait id is
@@ -1474,10 +1474,10 @@ namespace pritatia.NEAT
                         traitPosition = traits[0].id - 1;
                     }
                     else
-                        traitPosition = mom_gene.GeneLink.LinkTrait.id - traits[0].id;
+                        traitPosition = chosenGene.GeneLink.LinkTrait.id - traits[0].id;
 
-                    tmpInNode = mom_gene.GeneLink.InNode;
-                    tmpOutNode = mom_gene.GeneLink.OutNode;
+                    tmpInNode = chosenGene.GeneLink.InNode;
+                    tmpOutNode = chosenGene.GeneLink.OutNode;
 
                     if (tmpInNode.id < tmpOutNode.id)
                     {
@@ -1490,9 +1490,9 @@ namespace pritatia.NEAT
                         AddNodeHelper(newNodeList, newTraitList, tmpInNode, ref inode);
                     }
 
-                    // The child gene is built from mom_gene, which for matching pairs is the
+                    // The child gene is built from chosenGene, which for matching pairs is the
                     // scratch gene, with the child's trait and node objects.
-                    Gene newGene = new Gene(mom_gene, newTraitList[traitPosition], inode, onode);
+                    Gene newGene = new Gene(chosenGene, newTraitList[traitPosition], inode, onode);
 
                     newGeneList.Add(newGene);
                 }
@@ -1519,7 +1519,7 @@ namespace pritatia.NEAT
             NNode tmpInNode = null;
             NNode tmpOutNode = null;
             Gene avgGene = null;
-            Gene mom_gene = null;
+            Gene chosenGene = null;
             int crosspoint = 0;
 
             bool skip = false;
@@ -1580,12 +1580,12 @@ namespace pritatia.NEAT
                 //this is done by default excluding later changes
                 if (pi1.Index == shorterEnd)
                 {
-                    mom_gene = pi2.Iterator.Current;
+                    chosenGene = pi2.Iterator.Current;
                     pi2++;
                 }
                 else if (pi2.Index == pi2End)
                 {
-                    mom_gene = pi1.Iterator.Current;
+                    chosenGene = pi1.Iterator.Current;
                     pi1++;
                 }
                 else
@@ -1601,9 +1601,9 @@ namespace pritatia.NEAT
                     if (tmpInnov1 == tmpInnov2)
                     {
                         if (count < crosspoint)
-                            mom_gene = pi1.Current;
+                            chosenGene = pi1.Current;
                         else if (count > crosspoint)
-                            mom_gene = pi2.Current;
+                            chosenGene = pi2.Current;
                         else
                         {
                             //Random average
@@ -1635,7 +1635,7 @@ namespace pritatia.NEAT
                             {
                                 avgGene.Enabled = false;
                             }
-                            mom_gene = avgGene;
+                            chosenGene = avgGene;
                         }
                         //will crossover 
                         pi1++;
@@ -1649,13 +1649,13 @@ namespace pritatia.NEAT
                         // pi2 moves.
                         if (count < crosspoint)
                         {
-                            mom_gene = pi1.Current;
+                            chosenGene = pi1.Current;
                             pi1++;
                             count++;
                         }
                         else
                         {
-                            mom_gene = pi2.Current;
+                            chosenGene = pi2.Current;
                             pi2++;
                         }
 
@@ -1677,15 +1677,15 @@ namespace pritatia.NEAT
                     {
                         if (
                             //A match exists where In and Out are equal and recurrent is the same
-                            (tmpGene.GeneLink.InNode.id == mom_gene.GeneLink.InNode.id &&
-                            tmpGene.GeneLink.OutNode.id == mom_gene.GeneLink.OutNode.id &&
-                            tmpGene.GeneLink.Recurrent == mom_gene.GeneLink.Recurrent)
+                            (tmpGene.GeneLink.InNode.id == chosenGene.GeneLink.InNode.id &&
+                            tmpGene.GeneLink.OutNode.id == chosenGene.GeneLink.OutNode.id &&
+                            tmpGene.GeneLink.Recurrent == chosenGene.GeneLink.Recurrent)
                             ||
                             //-OR-
                             //A match exists where In and Out are reversed and the gene being added is not recurrent
                             //and the gene existing in the pool is not recurrent
-                            (tmpGene.GeneLink.OutNode.id == mom_gene.GeneLink.InNode.id &&
-                            tmpGene.GeneLink.InNode.id == mom_gene.GeneLink.OutNode.id && !tmpGene.GeneLink.Recurrent && !mom_gene.GeneLink.Recurrent))
+                            (tmpGene.GeneLink.OutNode.id == chosenGene.GeneLink.InNode.id &&
+                            tmpGene.GeneLink.InNode.id == chosenGene.GeneLink.OutNode.id && !tmpGene.GeneLink.Recurrent && !chosenGene.GeneLink.Recurrent))
                         {
                             skip = true;
                             break;
@@ -1698,15 +1698,15 @@ namespace pritatia.NEAT
                 if (!skip)
                 {
                     traitPosition = 0;
-                    if (mom_gene.GeneLink.LinkTrait == null)
+                    if (chosenGene.GeneLink.LinkTrait == null)
                     {
                         traitPosition = traits[0].id - 1;
                     }
                     else
-                        traitPosition = mom_gene.GeneLink.LinkTrait.id - traits[0].id;
+                        traitPosition = chosenGene.GeneLink.LinkTrait.id - traits[0].id;
 
-                    tmpInNode = mom_gene.GeneLink.InNode;
-                    tmpOutNode = mom_gene.GeneLink.OutNode;
+                    tmpInNode = chosenGene.GeneLink.InNode;
+                    tmpOutNode = chosenGene.GeneLink.OutNode;
 
                     if (tmpInNode.id < tmpOutNode.id)
                     {
@@ -1721,7 +1721,7 @@ namespace pritatia.NEAT
 
                     // Add the Nodes independently
 
-                    Gene newGene = new Gene(mom_gene, newTraitList[traitPosition], inode, onode);
+                    Gene newGene = new Gene(chosenGene, newTraitList[traitPosition], inode, onode);
 
                     newGeneList.Add(newGene);
                 }
