@@ -887,15 +887,15 @@ namespace pritatia.NEAT
             float total_diff = 0;
             float tmpDiff = 0;
 
-            int genome1 = 0;
+            int largerGeneCount = 0;
 
             if (genes.Count > _genome.genes.Count)
             {
-                genome1 = genes.Count;
+                largerGeneCount = genes.Count;
             }
             else
             {
-                genome1 = _genome.genes.Count;
+                largerGeneCount = _genome.genes.Count;
             }
 
             int count = 0;
