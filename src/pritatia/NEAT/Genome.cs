@@ -1844,11 +1844,11 @@ namespace pritatia.NEAT
             float cold_chance;
 
             // For each non-frozen gene a draw span decides: above perturb_chance the weight is
-            // nudged by randDouble, above cold_chance it is replaced, otherwise it stays. With the
+            // nudged by randStep, above cold_chance it is replaced, otherwise it stays. With the
             // oldmut thresholds a span of 0.5 nudges, 0.2 replaces and 0.05 keeps.
-            foreach (Gene critique in genes)
+            foreach (Gene gene in genes)
             {
-                if (!critique.FrozenMut)
+                if (!gene.FrozenMut)
                 {
                     if (oldmut)
                     {
@@ -1883,31 +1883,31 @@ namespace pritatia.NEAT
                     }
 
                     // The step is RandNeg() times RandFloat(0, 1) times _power; ramp stays 1 here.
-                    float randDouble = Global.RandNeg() * Global.RandFloat(0, 1) * _power * ramp;
+                    float randStep = Global.RandNeg() * Global.RandFloat(0, 1) * _power * ramp;
 
                     if (_m == Mutator.Gaussian)
                     {
                         float span = Global.RandFloat(0, 1);
                         if (span > perturb_chance)
-                            critique.GeneLink.Weight += randDouble;
+                            gene.GeneLink.Weight += randStep;
                         else if (span > cold_chance)
-                            critique.GeneLink.Weight = randDouble;
+                            gene.GeneLink.Weight = randStep;
                     }
                     else if (_m == Mutator.ColdGaussian)
                     {
                         // ColdGaussian replaces every non-frozen weight outright with the step
                         // value.
-                        critique.GeneLink.Weight = randDouble;
+                        gene.GeneLink.Weight = randStep;
                     }
 
                     // Weights are clamped to ±8 whatever the mutator, and MutationValue follows
                     // the final weight, which is the value Compatibility compares.
-                    if (critique.GeneLink.Weight > max_weight)
-                        critique.GeneLink.Weight = max_weight;
-                    else if (critique.GeneLink.Weight < -max_weight)
-                        critique.GeneLink.Weight = -max_weight;
+                    if (gene.GeneLink.Weight > max_weight)
+                        gene.GeneLink.Weight = max_weight;
+                    else if (gene.GeneLink.Weight < -max_weight)
+                        gene.GeneLink.Weight = -max_weight;
 
-                    critique.MutationValue = critique.GeneLink.Weight;
+                    gene.MutationValue = gene.GeneLink.Weight;
 
                     ++gcount;
                 }
