@@ -1971,7 +1971,7 @@ namespace pritatia.NEAT
             bool found = false;
 
             int rand1 = 0;
-            int placeholder = 0;
+            int splitIndex = 0;
 
             Gene gene = null;
             NLink link = null;
@@ -1989,7 +1989,7 @@ namespace pritatia.NEAT
                     ++tries;
                 else
                 {
-                    placeholder = rand1;
+                    splitIndex = rand1;
                     gene = genes[rand1];
                     found = true;
                 }
@@ -2000,7 +2000,7 @@ namespace pritatia.NEAT
             }
             // The split gene stays in the genome, disabled, so its innovation remains for
             // Compatibility and mating.
-            genes[placeholder].Enabled = false;
+            genes[splitIndex].Enabled = false;
             link = gene.GeneLink;
             tWeight = link.Weight;
             newin = link.InNode;
@@ -2011,21 +2011,21 @@ namespace pritatia.NEAT
 
             //===============Create the new Gene==========
             bool done = false;
-            int notFound = 0;
+            int innovIndex = 0;
             // Scans the shared innovations for the same split: a NewNode entry with the same in
             // and out ids and the same old innovation. A hit reuses its node id and both
             // innovation numbers, so the same split in different genomes produces matching genes.
             while (!done)
             {
                 Innovation curInnov = null;
-                if (notFound < _innovs.Count)
-                    curInnov = _innovs[notFound];
+                if (innovIndex < _innovs.Count)
+                    curInnov = _innovs[innovIndex];
 
                 // No earlier split matched, so fresh numbers come from the caller's counters:
                 // _nodeId is used and then advanced, and with _curInnov at 40 the genes get 40 and
                 // 41, _curInnov ends at 42, and the new Innovation records 40, 41 and the old
                 // gene's innovation.
-                if (notFound >= _innovs.Count)
+                if (innovIndex >= _innovs.Count)
                 {
                     tmpTrait = link.LinkTrait;
                     tmpNode = new NNode(NodeType.Neuron, NodePlacement.Hidden, _nodeId++);
@@ -2055,7 +2055,7 @@ namespace pritatia.NEAT
                 }
                 else
                 {
-                    notFound++;
+                    innovIndex++;
                 }
             }
 
