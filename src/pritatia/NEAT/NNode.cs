@@ -336,10 +336,10 @@ namespace pritatia.NEAT {
 				return _depth;
 
 			foreach (NLink l in InLinks) {
-				int etc = l.InNode.GetDepth(_depth+1, _network);		// Hop up the link and retrieve its depth.
+				int sourceDepth = l.InNode.GetDepth(_depth+1, _network);		// Hop up the link and retrieve its depth.
 				
-				if (etc > maxDepth) {		// Update max depth if this is greater than max depth
-					maxDepth = etc;
+				if (sourceDepth > maxDepth) {		// Update max depth if this is greater than max depth
+					maxDepth = sourceDepth;
 				}
 			}
 			
