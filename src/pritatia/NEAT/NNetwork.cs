@@ -182,16 +182,16 @@ namespace pritatia.NEAT {
 			// The pass counter reaches 20 on the entry after the nineteenth pass, so at most 19
 			// passes run before Activate gives up and returns false.
 			int iterationExit = 20;
-			int abCount = 0;
+			int passCount = 0;
 
 			// Keep activating until every output has been reached (at least one pass.)
 			while (InactiveOut() || !oneTime) {
 				// The second loop below increments ActivationCount only on non-sensors that got an
 				// active input, so an output reached only through hidden nodes takes further passes.
-				abCount ++;
+				passCount ++;
 				
 				// Failsafe against networks whose outputs never get activated.
-				if (abCount >= iterationExit) {
+				if (passCount >= iterationExit) {
 					Debug.LogWarning("Activation Failsafe reached!");
 					return false;
 				}
