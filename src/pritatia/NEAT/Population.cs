@@ -205,9 +205,9 @@ namespace pritatia.NEAT
         /// </summary>
         public bool Speciate()
         {
-            // organismCounter counts the species created by this call and provides their ids,
+            // speciesCounter counts the species created by this call and provides their ids,
             // starting at 1. Its final value is stored in lastSpecies.
-            int organismCounter = 0;
+            int speciesCounter = 0;
             int currSpeciesId = 0;
 
 
@@ -223,7 +223,7 @@ namespace pritatia.NEAT
                 //Check empty species
                 if (currSpeciesId == this.species.Count)
                 {
-                    Species temp2 = new Species(++organismCounter, false);
+                    Species temp2 = new Species(++speciesCounter, false);
                     this.species.Add(temp2);
                     temp2.AddOrganism(currOrg);
                     currOrg.Species = temp2;
@@ -255,7 +255,7 @@ namespace pritatia.NEAT
                         // firstOrg is set to null only on a match, so a non-null value here means
                         // every species was tried. The new species is appended at index
                         // currSpeciesId, which now equals the old count.
-                        Species temp2 = new Species(++organismCounter, false);
+                        Species temp2 = new Species(++speciesCounter, false);
                         temp2.AddOrganism(currOrg);
                         this.species.Add(temp2);
                         currOrg.Species = this.species[currSpeciesId];
@@ -263,7 +263,7 @@ namespace pritatia.NEAT
                 }
             }
 
-            this.lastSpecies = organismCounter;
+            this.lastSpecies = speciesCounter;
             return true;
         }
 
