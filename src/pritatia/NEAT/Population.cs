@@ -292,8 +292,8 @@ namespace pritatia.NEAT
 
             int numStolen = Global.StolenChildren;
 
-            int halfK = 0;
-            int quartK = 0;
+            int fifthStolen = 0;
+            int tenthStolen = 0;
             int tempStolen = 0;
 
             int eliteCounter = 0;
@@ -516,12 +516,12 @@ namespace pritatia.NEAT
                     }
                 }
 
-                // Example: 20 stolen children give halfK 4 and quartK 2. The first three species,
+                // Example: 20 stolen children give fifthStolen 4 and tenthStolen 2. The first three species,
                 // best first, whose LastImproved is within DropOffAge get 4, 4 and 2. Each share
                 // also becomes that species' champion quota, and a share is skipped if too few
                 // children remain.
-                halfK = tempStolen / 5;
-                quartK = tempStolen / 10;
+                fifthStolen = tempStolen / 5;
+                tenthStolen = tempStolen / 10;
                 speciesIndex = 0;
 
                 //Give the stolen children to the best improving species
@@ -532,10 +532,10 @@ namespace pritatia.NEAT
                         speciesIndex++;
                     }
 
-                    int stolenShare = halfK;
+                    int stolenShare = fifthStolen;
                     if (i == 2)
                     {
-                        stolenShare = quartK;
+                        stolenShare = tenthStolen;
                     }
 
                     if (tempStolen >= stolenShare && speciesIndex != sortedSpecies.Count)
