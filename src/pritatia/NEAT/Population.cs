@@ -605,13 +605,13 @@ namespace pritatia.NEAT
             // species is found again by its id. Species appended during breeding are visited too,
             // but they start with zero expected offspring and breed nothing.
             int curSpeciesNum = 0;
-            int skipID = species[curSpeciesNum].id;
+            int curSpeciesId = species[curSpeciesNum].id;
             while (curSpeciesNum != species.Count)
             {
                 species[curSpeciesNum].Reproduce(this, sortedSpecies, _gen);
                 for (int k = 0; k != this.species.Count; k++)
                 {
-                    if (this.species[k].id == skipID)
+                    if (this.species[k].id == curSpeciesId)
                     {
                         curSpeciesNum = k;
                     }
@@ -620,7 +620,7 @@ namespace pritatia.NEAT
 
                 if (curSpeciesNum != species.Count)
                 {
-                    skipID = species[curSpeciesNum].id;
+                    curSpeciesId = species[curSpeciesNum].id;
                 }
             }
 
