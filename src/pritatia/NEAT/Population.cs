@@ -779,17 +779,17 @@ namespace pritatia.NEAT
             // The score is fitness divided by species size, so members of large species score
             // lower and are culled first. Only organisms at MaturityMinimum or above are
             // considered, and a score must be below 1000000 to be picked.
-            float minFitness = 0;
-            float highFitness = 1000000;
+            float score = 0;
+            float lowestScore = 1000000;
             Organism worstOrganism = null;
             Species s = null;
 
             foreach (Organism o in this.organisms)
             {
-                minFitness = o.Fitness / o.Species.Organisms.Count;
-                if (minFitness < highFitness && o.Maturity >= Global.MaturityMinimum)
+                score = o.Fitness / o.Species.Organisms.Count;
+                if (score < lowestScore && o.Maturity >= Global.MaturityMinimum)
                 {
-                    highFitness = minFitness;
+                    lowestScore = score;
                     worstOrganism = o;
                     s = o.Species;
                 }
