@@ -373,11 +373,11 @@ namespace pritatia.NEAT
                 // compatible, or else in a new Novel species with the next LastSpecies id. The
                 // first branch applies only when the population has no species at all.
                 int speciesCounter = 0;
-                int spDex;
+                int newSpeciesId;
                 if (speciesCounter == _pop.SpeciesList.Count)
                 {
-                    _pop.LastSpecies = spDex = _pop.LastSpecies + 1;
-                    newSpecies = new Species(spDex, true);
+                    _pop.LastSpecies = newSpeciesId = _pop.LastSpecies + 1;
+                    newSpecies = new Species(newSpeciesId, true);
                     newSpecies.AddOrganism(baby);
                     baby.Species = newSpecies;
                     _pop.SpeciesList.Add(newSpecies);
@@ -408,8 +408,8 @@ namespace pritatia.NEAT
                         }
                     }
                     if (!found) {
-                        _pop.LastSpecies = spDex = _pop.LastSpecies + 1;
-                        newSpecies = new Species(spDex, true);
+                        _pop.LastSpecies = newSpeciesId = _pop.LastSpecies + 1;
+                        newSpecies = new Species(newSpeciesId, true);
                         newSpecies.AddOrganism(baby);
                         baby.Species = newSpecies;
                         _pop.SpeciesList.Add(newSpecies);
