@@ -739,12 +739,12 @@ namespace pritatia.NEAT
             // from doing the evolutionary process
 
             // So we go through each output and connect it to all inputs with random weights
-            for (int outputSrt = firstOutput; outputSrt < nodes.Count; outputSrt++)
+            for (int outputIndex = firstOutput; outputIndex < nodes.Count; outputIndex++)
             {
-                for (int inputEnd = firstInput; inputEnd < inputCount; inputEnd++)
+                for (int inputIndex = firstInput; inputIndex < inputCount; inputIndex++)
                 {
                     // Create and add gene based on input / output etc
-                    gList.Add(new Gene(traits[tCounter], nodes[inputEnd], nodes[outputSrt], 0, false, innov,
+                    gList.Add(new Gene(traits[tCounter], nodes[inputIndex], nodes[outputIndex], 0, false, innov,
                         0));
 
                     tCounter++; // count through our traits so each gene doesn't have the same params
