@@ -89,39 +89,39 @@ namespace pritatia.NEAT {
 			// declared initial values, and those are 0 for nearly all of them (AgeSignificance
 			// starts at 1). Evolution code reading them earlier therefore sees zero probabilities
 			// and an empty population size.
-			TraitMutationProb = (float)(0.5);
-			TraitMutationPower = (float)  1.0;
-			WeightMutationPower = (float)  2.5;
+			TraitMutationProb = 0.5f;
+			TraitMutationPower = 1.0f;
+			WeightMutationPower = 2.5f;
 
 			// Mutation Parameters
-			MutateAddLinkProb = (float)  0.05;
-			MutateAddNodeProb = (float)  0.03;
-			MutateOnlyProb = (float)     1.2;
-			MutateRandTraitProb = (float)  0.1;
-			MutateLinkTraitProb = (float)  0.1;
-			MutateNodeTraitProb = (float)  0.1;
-			MutateLinkWeightsProb = (float)  0.9;
-			MutateToggleEnableProb = (float)  0.0;
-			MutateGeneReenableProb = (float)  0.0;
+			MutateAddLinkProb = 0.05f;
+			MutateAddNodeProb = 0.03f;
+			MutateOnlyProb = 1.2f;
+			MutateRandTraitProb = 0.1f;
+			MutateLinkTraitProb = 0.1f;
+			MutateNodeTraitProb = 0.1f;
+			MutateLinkWeightsProb = 0.9f;
+			MutateToggleEnableProb = 0.0f;
+			MutateGeneReenableProb = 0.0f;
 			NewLinkTries = 20;
 			
 			// Mating Parameters
-			InterspiecesMateRate = (float)  0.001;
-			MateMultiPointProb = (float)  0.6;
-			MateMultiPointAvgProb= (float)  0.4;
-			MateSinglePointProb = (float)  0.0;
-			MateOnlyProb = (float)       0.2;
-			RecurrOnlyProb = (float)  0.0;
+			InterspiecesMateRate = 0.001f;
+			MateMultiPointProb = 0.6f;
+			MateMultiPointAvgProb= 0.4f;
+			MateSinglePointProb = 0.0f;
+			MateOnlyProb = 0.2f;
+			RecurrOnlyProb = 0.0f;
 
 			// Speciation Parameters
-			DisJointCoeff = (float)       1.0;
-			ExcessCoeff = (float)       1.0;
-			MutDiffCoeff = (float)      0.4;
+			DisJointCoeff = 1.0f;
+			ExcessCoeff = 1.0f;
+			MutDiffCoeff = 0.4f;
 			MaturityMinimum = 0;
 			DropOffAge = 2;
-			AgeSignificance = (float) 1;
-			SurvivalThreshold = (float) 0.2;
-			CompatThreshold = (float) 0.75 ;
+			AgeSignificance = 1f;
+			SurvivalThreshold = 0.2f;
+			CompatThreshold = 0.75f ;
 			PopulationSize = 20;
 
 			StolenChildren = 3;
