@@ -255,19 +255,19 @@ namespace pritatia.NEAT {
 				// falls strictly inside the unit circle and is not the origin. The formula below
 				// needs rsq to be below 1, and Log(0) has no finite value.
 				do {
-					v1=  (float)  (2.0f * RandFloat(0, 1.0f) - 1.0f);
-					v2 = (float)  (2.0f * RandFloat(0, 1.0f) - 1.0f);
-					rsq= (float)  (v1*v1+v2*v2);
+					v1=  2.0f * RandFloat(0, 1.0f) - 1.0f;
+					v2 = 2.0f * RandFloat(0, 1.0f) - 1.0f;
+					rsq= v1*v1+v2*v2;
 				} 
 				while (rsq >= 1.0f || rsq == 0);
 				
 				// fac = sqrt(-2 ln rsq / rsq). Multiplying either coordinate by fac gives a
 				// normally distributed value; only v2 * fac is returned.
-				fac=  (float)  (Mathf.Sqrt(-2.0f * Mathf.Log(rsq)/rsq));
-				gset= (float)  (v1 * fac);
+				fac=  Mathf.Sqrt(-2.0f * Mathf.Log(rsq)/rsq);
+				gset= v1 * fac;
 				iset= 1;			// Note setting
 				
-				return (float)(v2 * fac);			// Two floats
+				return v2 * fac;			// Two floats
 			}
 			
 			// Over another branch, reset note, return the second number
