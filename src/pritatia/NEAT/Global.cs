@@ -139,9 +139,7 @@ namespace pritatia.NEAT {
 			// Emits one "name = value" line per setting, separated by Environment.NewLine, under
 			// two section headers. TraitParamsNum, RandMax, SaveEnabled and GroupTraining are not
 			// included.
-			string temp = string.Empty;
-
-			temp = "Mutation Parameters-----------------------------" + Environment.NewLine +
+			return "Mutation Parameters-----------------------------" + Environment.NewLine +
 				"TraitMutationProb       = " + TraitMutationProb + Environment.NewLine +
 				"TraitMutationPower      = " + TraitMutationPower + Environment.NewLine +
 				"WeightMutationPower     = " + WeightMutationPower + Environment.NewLine +
@@ -175,8 +173,6 @@ namespace pritatia.NEAT {
 				"SensorCount             = " + SensorCount + Environment.NewLine +
 				"SliceCount              = " + SliceCount + Environment.NewLine +
 				"AverageSliceDistance    = " + AverageSliceDistance + Environment.NewLine;
-
-				return temp;
 		}
 
 		/// <summary>
@@ -216,9 +212,7 @@ namespace pritatia.NEAT {
 			if (!excludeMax) {
 				i = 1;
 			}
-			int rand = RAND.Next(min, max + i);
-			
-			return rand;
+			return RAND.Next(min, max + i);
 		}
 
 		/// <summary>
