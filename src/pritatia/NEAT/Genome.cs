@@ -813,8 +813,6 @@ namespace pritatia.NEAT
         /// <returns></returns>
         public Genome Duplicate(int _id)
         {
-            Genome new_genome = null;
-
             // Unlike the copy constructor, new Trait objects are built with the Trait copy
             // constructor, and the copied nodes and genes refer to those rather than to this
             // genome's traits.
@@ -869,8 +867,7 @@ namespace pritatia.NEAT
             }
 
             //Finall, return the Genome
-            new_genome = new Genome(traits_dup, nodes_dup, genes_dup, _id);
-            return new_genome;
+            return new Genome(traits_dup, nodes_dup, genes_dup, _id);
         }
         /// <summary>
         /// Return a Value representing the "compatibility" between this genome and the other
@@ -1076,7 +1073,6 @@ namespace pritatia.NEAT
             List<Trait> newTraitList = new List<Trait>();
             List<NNode> newNodeList = new List<NNode>();
             List<Gene> newGeneList = new List<Gene>();
-            Genome newGenome = null;
             NNode inode = null;
             NNode onode = null;
             NNode tmpNode = null;
@@ -1273,9 +1269,7 @@ namespace pritatia.NEAT
             }
             // The child gets the combined traits, the nodes collected in id order, and the genes
             // in the order the walk added them, which follows innovation order.
-            newGenome = new Genome(newTraitList, newNodeList, newGeneList, _id);
-            
-            return newGenome;
+            return new Genome(newTraitList, newNodeList, newGeneList, _id);
         }
 
         /// <summary>
@@ -1292,7 +1286,6 @@ namespace pritatia.NEAT
             List<Trait> newTraitList = new List<Trait>();
             List<NNode> newNodeList = new List<NNode>();
             List<Gene> newGeneList = new List<Gene>();
-            Genome newGenome = null;
             NNode tmpInNode = null;
             NNode tmpOutNode = null;
             NNode inode = null;
@@ -1497,8 +1490,7 @@ namespace pritatia.NEAT
                     newGeneList.Add(newGene);
                 }
             }
-            newGenome = new Genome(newTraitList, newNodeList, newGeneList, _id);
-            return newGenome;
+            return new Genome(newTraitList, newNodeList, newGeneList, _id);
         }
         /// <summary>
         /// Mate using single point mating
@@ -1511,7 +1503,6 @@ namespace pritatia.NEAT
             List<Trait> newTraitList = new List<Trait>();
             List<NNode> newNodeList = new List<NNode>();
             List<Gene> newGeneList = new List<Gene>();
-            Genome newGenome = null;
             int mateCounter = 0;
 
             NNode inode = null;
@@ -1728,8 +1719,7 @@ namespace pritatia.NEAT
                 // skip is declared outside the loop, so it is cleared after every pass.
                 skip = false;
             }
-            newGenome = new Genome(newTraitList, newNodeList, newGeneList, _id);
-            return newGenome;
+            return new Genome(newTraitList, newNodeList, newGeneList, _id);
         }
 
         /// <summary>
