@@ -291,7 +291,6 @@ namespace pritatia.NEAT
         {
             // Seed with a bias node, one input node and seven outputs, linked by hand: each output
             // gets one gene from the bias and one from the input, fourteen genes in all.
-            Genome outputGenome = null;
 
             // Three traits that differ only in their first value (0.1, 0.2, 0.3); the genes below
             // take them in turn.
@@ -332,9 +331,7 @@ namespace pritatia.NEAT
             genes.Add(new Gene(traits[0], nodes[0], nodes[8], 0f, false,13f,0f));
             genes.Add(new Gene(traits[1], nodes[1], nodes[8], 0f, false,14f,0f));
 
-            outputGenome = new Genome(traits,nodes,genes,1);
-
-            return outputGenome;
+            return new Genome(traits,nodes,genes,1);
         }
 
         //first structured NN with multiple layers and inputs
@@ -342,8 +339,6 @@ namespace pritatia.NEAT
         {
             // Seed with a bias node, three input nodes and seven outputs; every output gets four
             // genes, one from each sensor node, for 28 genes in all.
-            Genome outputGenome = null;
-
             List<Trait> traits = new List<Trait>();
             traits.Add(new Trait(new float[6] { 0.1f, 0, 0, 0, 0, 0 }, 1));
             traits.Add(new Trait(new float[6] { 0.2f, 0, 0, 0, 0, 0 }, 2));
@@ -402,9 +397,7 @@ namespace pritatia.NEAT
             genes.Add(new Gene(traits[2], nodes[2], nodes[10], 0f, false, 27f, 0f));
             genes.Add(new Gene(traits[0], nodes[3], nodes[10], 0f, false, 28f, 0f));
 
-            outputGenome = new Genome(traits, nodes, genes, 1);
-
-            return outputGenome;
+            return new Genome(traits, nodes, genes, 1);
         }
 
         //first structured NN with multiple layers and inputs using the gene list and pretested as workable
@@ -412,8 +405,6 @@ namespace pritatia.NEAT
         {
             // Seed with a bias node and five inputs (six sensor nodes) and seven outputs, wired
             // fully by GenerateGeneList: 7 outputs × 6 sensors gives 42 genes.
-            Genome outputGenome = null;
-
             List<Trait> traits = new List<Trait>();
             traits.Add(new Trait(new float[6] { 0.1f, 0, 0, 0, 0, 0 }, 1));
             traits.Add(new Trait(new float[6] { 0.2f, 0, 0, 0, 0, 0 }, 2));
@@ -440,9 +431,7 @@ namespace pritatia.NEAT
             // nodes 6 to 12.
             List<Gene> genes = GenerateGeneList(ref nodes, ref traits, 0,6,6);
 
-            outputGenome = new Genome(traits, nodes, genes, 1);
-
-            return outputGenome;
+            return new Genome(traits, nodes, genes, 1);
         }
 
         //first structured NN with multiple layers and inputs using the gene list and pretested as workable
@@ -450,8 +439,6 @@ namespace pritatia.NEAT
         {
             // Seed with seven sensor nodes (bias plus six inputs) and seven outputs; full wiring
             // gives 7 × 7 = 49 genes.
-            Genome outputGenome = null;
-
             List<Trait> traits = new List<Trait>();
             traits.Add(new Trait(new float[6] { 0.1f, 0, 0, 0, 0, 0 }, 1));
             traits.Add(new Trait(new float[6] { 0.2f, 0, 0, 0, 0, 0 }, 2));
@@ -477,9 +464,7 @@ namespace pritatia.NEAT
             // Output nodes begin at index 7, which is also the exclusive end of the sensor range.
             List<Gene> genes = GenerateGeneList(ref nodes, ref traits, 0, 7, 7);
 
-            outputGenome = new Genome(traits, nodes, genes, 1);
-
-            return outputGenome;
+            return new Genome(traits, nodes, genes, 1);
         }
 
         //first structured NN with multiple layers and inputs using the gene list and and lots of mixed sensory pretested as workable
@@ -487,8 +472,6 @@ namespace pritatia.NEAT
         {
             // Seed with fourteen sensor nodes (bias plus thirteen inputs) and seven outputs; full
             // wiring gives 7 × 14 = 98 genes.
-            Genome outputGenome = null;
-
             List<Trait> traits = new List<Trait>();
             traits.Add(new Trait(new float[6] { 0.1f, 0, 0, 0, 0, 0 }, 1));
             traits.Add(new Trait(new float[6] { 0.2f, 0, 0, 0, 0, 0 }, 2));
@@ -521,9 +504,7 @@ namespace pritatia.NEAT
             // Output nodes begin at index 14, right after the last sensor node.
             List<Gene> genes = GenerateGeneList(ref nodes, ref traits, 0, 14, 14);
 
-            outputGenome = new Genome(traits, nodes, genes, 1);
-
-            return outputGenome;
+            return new Genome(traits, nodes, genes, 1);
         }
 
         //first structured NN with multiple layers and inputs using the gene list and and lots of mixed sensory pretested as workable
@@ -531,8 +512,6 @@ namespace pritatia.NEAT
         {
             // Seed with fifteen sensor nodes (bias plus fourteen inputs) and seven outputs; full
             // wiring gives 7 × 15 = 105 genes.
-            Genome outputGenome = null;
-
             List<Trait> traits = new List<Trait>();
             traits.Add(new Trait(new float[6] { 0.1f, 0, 0, 0, 0, 0 }, 1));
             traits.Add(new Trait(new float[6] { 0.2f, 0, 0, 0, 0, 0 }, 2));
@@ -566,9 +545,7 @@ namespace pritatia.NEAT
             // Output nodes begin at index 15, right after the last sensor node.
             List<Gene> genes = GenerateGeneList(ref nodes, ref traits, 0, 15, 15);
 
-            outputGenome = new Genome(traits, nodes, genes, 1);
-
-            return outputGenome;
+            return new Genome(traits, nodes, genes, 1);
         }
 
         //v7 - everything added to get values from the raycast rxtra entities added
@@ -576,8 +553,6 @@ namespace pritatia.NEAT
         {
             // Seed with thirteen sensor nodes (bias plus twelve inputs) and seven outputs; full
             // wiring gives 7 × 13 = 91 genes.
-            Genome outputGenome = null;
-
             List<Trait> traits = new List<Trait>();
             traits.Add(new Trait(new float[6] { 0.1f, 0, 0, 0, 0, 0 }, 1));
             traits.Add(new Trait(new float[6] { 0.2f, 0, 0, 0, 0, 0 }, 2));
@@ -609,9 +584,7 @@ namespace pritatia.NEAT
             // Output nodes begin at index 13, right after the last sensor node.
             List<Gene> genes = GenerateGeneList(ref nodes, ref traits, 0, 13, 13);
 
-            outputGenome = new Genome(traits, nodes, genes, 1);
-
-            return outputGenome;
+            return new Genome(traits, nodes, genes, 1);
         }
 
         //same as sev7 however removed the last 6 empty rays values n those rays
@@ -620,8 +593,6 @@ namespace pritatia.NEAT
             // The seed the constructor uses: nine sensor nodes (bias plus eight inputs) and seven
             // outputs, fully wired into 7 × 9 = 63 genes. Its sensor count must match the length
             // of the input list Update builds, and its output count must match outputCount.
-            Genome outputGenome = null;
-
             List<Trait> traits = new List<Trait>();
             traits.Add(new Trait(new float[6] { 0.1f, 0, 0, 0, 0, 0 }, 1));
             traits.Add(new Trait(new float[6] { 0.2f, 0, 0, 0, 0, 0 }, 2));
@@ -652,9 +623,7 @@ namespace pritatia.NEAT
             // the exclusive end of the inputs are 9.
             List<Gene> genes = GenerateGeneList(ref nodes, ref traits, 0, 9, 9);
 
-            outputGenome = new Genome(traits, nodes, genes, 1);
-
-            return outputGenome;
+            return new Genome(traits, nodes, genes, 1);
         }
 
         /// <summary>
