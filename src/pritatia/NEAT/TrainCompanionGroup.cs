@@ -578,8 +578,6 @@ namespace pritatia.NEAT
         /// </summary>
         private Genome FirstGenome()
         {
-            Genome FirstGenome = null;
-
             // Three traits that differ only in their first parameter; GenerateGeneList cycles the
             // genes through them.
             List<Trait> tList = new List<Trait>()
@@ -620,9 +618,7 @@ namespace pritatia.NEAT
             List<Gene> gList = GenerateGeneList(ref nList, ref tList, 0, 15, 15);
 
             // Create Genome with above genes
-            FirstGenome = new Genome(tList, nList, gList, 1);
-
-            return FirstGenome;
+            return new Genome(tList, nList, gList, 1);
         }
 
         /// <summary>
@@ -631,8 +627,6 @@ namespace pritatia.NEAT
         /// </summary>
         private Genome FirstGenome2()
         {
-            Genome FirstGenome = null;
-
             List<Trait> tList = new List<Trait>()
             {
                 new Trait(new float[] { 0.1f, 0, 0, 0, 0, 0 }, 1),
@@ -665,9 +659,7 @@ namespace pritatia.NEAT
             List<Gene> gList = GenerateGeneList(ref nList, ref tList, 0, 9, 9);
 
             // Create Genome with above genes
-            FirstGenome = new Genome(tList, nList, gList, 1);
-
-            return FirstGenome;
+            return new Genome(tList, nList, gList, 1);
         }
 
         /// <summary>
@@ -677,8 +669,6 @@ namespace pritatia.NEAT
         /// </summary>
         private Genome FirstGenome3()
         {
-            Genome FirstGenome = null;
-
             List<Trait> tList = new List<Trait>()
             {
                 new Trait(new float[] { 0.1f, 0, 0, 0, 0, 0 }, 1),
@@ -716,9 +706,7 @@ namespace pritatia.NEAT
             List<Gene> gList = GenerateGeneList(ref nList, ref tList, 0, 14, 14);
 
             // Create Genome with above genes
-            FirstGenome = new Genome(tList, nList, gList, 1);
-
-            return FirstGenome;
+            return new Genome(tList, nList, gList, 1);
         }
 
         /// <summary>
