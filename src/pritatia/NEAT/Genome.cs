@@ -151,22 +151,22 @@ namespace pritatia.NEAT
         /// </summary>
         /// <param name="_in">The number of input nodes</param>
         /// <param name="_out">The number of output nodes</param>
-        /// <param name="_h">The number of hidden nodes</param>
-        /// <param name="_hmax">The max hidden nodes</param>
+        /// <param name="_hidden">The number of hidden nodes</param>
+        /// <param name="_hiddenMax">The max hidden nodes</param>
         /// <param name="_id">The ID of the genome</param>
         /// <param name="_recurrent">Is the network recurrent?</param>
         /// <param name="_linkProb">% chance of a link being created</param>
-        public Genome(int _in, int _out, int _h, int _hmax, int _id, bool _recurrent, float _linkProb)
+        public Genome(int _in, int _out, int _hidden, int _hiddenMax, int _id, bool _recurrent, float _linkProb)
         {
-            // Node ids follow the order inputs, hidden, outputs, with _hmax slots reserved for
-            // hidden nodes. For example _in 3, _out 2, _h 2 and _hmax 4 give totalNodes 9, 81
+            // Node ids follow the order inputs, hidden, outputs, with _hiddenMax slots reserved for
+            // hidden nodes. For example _in 3, _out 2, _hidden 2 and _hiddenMax 4 give totalNodes 9, 81
             // candidate connections, matrixRow 5 and outStart 8, so ids 8 and 9 are the output
             // slots and ids 6 and 7 are hidden slots left out of the matrix.
-            int totalNodes = _in + _out + _hmax;
+            int totalNodes = _in + _out + _hiddenMax;
             // One candidate per ordered pair of node ids, laid out as a totalNodes by totalNodes
             // matrix.
             int maxGenes = totalNodes * totalNodes; // N ^ 2
-            int matrixRow = _in + _h;
+            int matrixRow = _in + _hidden;
             bool[] newGenes = new bool[maxGenes];
             int outStart = totalNodes - _out + 1;
 
@@ -207,7 +207,7 @@ namespace pritatia.NEAT
             }
 
             //create the HIDDEN nodes
-            for (int i = _in + 1; i <= _in + _h; i++)
+            for (int i = _in + 1; i <= _in + _hidden; i++)
             {
                 NNode hiddenNode = CreateNode(t, NodeType.Neuron, NodePlacement.Hidden, false, i);
                 nodes.Add(hiddenNode);
@@ -282,9 +282,9 @@ namespace pritatia.NEAT
         /// </summary>
         /// <param name="_in">The number of input nodes</param>
         /// <param name="_out">The number of output nodes</param>
-        /// <param name="_h">The number of hidden nodes</param>
+        /// <param name="_hidden">The number of hidden nodes</param>
         /// <param name="_type">The layout of the genome</param>
-        public Genome(int _in, int _out, int _h, GenomeType _type)
+        public Genome(int _in, int _out, int _hidden, GenomeType _type)
         {
             // Lists of the nodes by role, handed to the layout builder chosen by _type.
             List<NNode> inputNodes = new List<NNode>();
@@ -298,18 +298,18 @@ namespace pritatia.NEAT
 
             if (_type == GenomeType.NoHidden)
             {
-                _h = 0;
+                _hidden = 0;
             }
             else if (_type == GenomeType.OneHidden)
             {
                 // OneHiddenGenome uses a fresh hidden node for every input-output pair, so the
                 // hidden count is set to their product; 3 inputs and 2 outputs ask for 6.
-                _h = _in * _out;
+                _hidden = _in * _out;
             }
 
-            // Taken once NoHidden or OneHidden has replaced _h, so the output ids follow the
+            // Taken once NoHidden or OneHidden has replaced _hidden, so the output ids follow the
             // hidden ones.
-            int totalNodes = _in + _h + _out;
+            int totalNodes = _in + _hidden + _out;
 
             //create the INPUT nodes
             for (int i = 1; i <= _in; i++)
@@ -329,7 +329,7 @@ namespace pritatia.NEAT
             }
 
             //create the HIDDEN nodes
-            for (int i = _in + 1; i <= _in + _h; i++)
+            for (int i = _in + 1; i <= _in + _hidden; i++)
             {
                 NNode hiddenNode = new NNode(NodeType.Neuron, NodePlacement.Hidden, i);
                 nodes.Add(hiddenNode);
@@ -337,7 +337,7 @@ namespace pritatia.NEAT
             }
 
             //create the OUTPUT nodes
-            for (int i = _in + _h + 1; i <= totalNodes; i++)
+            for (int i = _in + _hidden + 1; i <= totalNodes; i++)
             {
                 NNode outputNode = new NNode(NodeType.Neuron, NodePlacement.Output, i);
                 nodes.Add(outputNode);
@@ -813,8 +813,6 @@ namespace pritatia.NEAT
         /// <returns></returns>
         public Genome Duplicate(int _id)
         {
-            Genome new_genome = null;
-
             // Unlike the copy constructor, new Trait objects are built with the Trait copy
             // constructor, and the copied nodes and genes refer to those rather than to this
             // genome's traits.
@@ -869,8 +867,7 @@ namespace pritatia.NEAT
             }
 
             //Finall, return the Genome
-            new_genome = new Genome(traits_dup, nodes_dup, genes_dup, _id);
-            return new_genome;
+            return new Genome(traits_dup, nodes_dup, genes_dup, _id);
         }
         /// <summary>
         /// Return a Value representing the "compatibility" between this genome and the other
@@ -887,15 +884,15 @@ namespace pritatia.NEAT
             float total_diff = 0;
             float tmpDiff = 0;
 
-            int genome1 = 0;
+            int largerGeneCount = 0;
 
             if (genes.Count > _genome.genes.Count)
             {
-                genome1 = genes.Count;
+                largerGeneCount = genes.Count;
             }
             else
             {
-                genome1 = _genome.genes.Count;
+                largerGeneCount = _genome.genes.Count;
             }
 
             int count = 0;
@@ -1076,7 +1073,6 @@ namespace pritatia.NEAT
             List<Trait> newTraitList = new List<Trait>();
             List<NNode> newNodeList = new List<NNode>();
             List<Gene> newGeneList = new List<Gene>();
-            Genome newGenome = null;
             NNode inode = null;
             NNode onode = null;
             NNode tmpNode = null;
@@ -1273,9 +1269,7 @@ namespace pritatia.NEAT
             }
             // The child gets the combined traits, the nodes collected in id order, and the genes
             // in the order the walk added them, which follows innovation order.
-            newGenome = new Genome(newTraitList, newNodeList, newGeneList, _id);
-            
-            return newGenome;
+            return new Genome(newTraitList, newNodeList, newGeneList, _id);
         }
 
         /// <summary>
@@ -1292,13 +1286,12 @@ namespace pritatia.NEAT
             List<Trait> newTraitList = new List<Trait>();
             List<NNode> newNodeList = new List<NNode>();
             List<Gene> newGeneList = new List<Gene>();
-            Genome newGenome = null;
             NNode tmpInNode = null;
             NNode tmpOutNode = null;
             NNode inode = null;
             NNode onode = null;
             Gene avgGene = null;
-            Gene mom_gene = null;
+            Gene chosenGene = null;
             
             bool mom_is_better_fit = false;
             int mateCounter = 0;
@@ -1360,14 +1353,14 @@ namespace pritatia.NEAT
                 bool skip = false;
                 if (i_count == genes.Count)
                 {
-                    mom_gene = mate.genes[j_count];
+                    chosenGene = mate.genes[j_count];
                     j_count++;
                     if (mom_is_better_fit)
                         skip = true;
                 }
                 else if (j_count == mate.genes.Count)
                 {
-                    mom_gene = genes[i_count];
+                    chosenGene = genes[i_count];
                     i_count++;
                     if (!mom_is_better_fit)
                         skip = true;
@@ -1416,20 +1409,20 @@ namespace pritatia.NEAT
                                 avgGene.Enabled = false;
                             //75% of the time, disable
                         }
-                        mom_gene = avgGene;
+                        chosenGene = avgGene;
                         i_count++;
                         j_count++;
                     }
                     else if (tmpInnov1 < tmpInnov2)
                     {
-                        mom_gene = genes[i_count];
+                        chosenGene = genes[i_count];
                         i_count++;
                         if (!mom_is_better_fit)
                             skip = true;
                     }
                     else if (tmpInnov1 > tmpInnov2)
                     {
-                        mom_gene = mate.genes[j_count];
+                        chosenGene = mate.genes[j_count];
                         j_count++;
                         if (mom_is_better_fit)
                             skip = true;
@@ -1445,16 +1438,16 @@ namespace pritatia.NEAT
                     {
                         if (
                             //A match exists where In and Out are equal and recurrent is the same
-                            (tmpGene.GeneLink.InNode.id == mom_gene.GeneLink.InNode.id &&
-                            tmpGene.GeneLink.OutNode.id == mom_gene.GeneLink.OutNode.id &&
-                            tmpGene.GeneLink.Recurrent == mom_gene.GeneLink.Recurrent)                          
+                            (tmpGene.GeneLink.InNode.id == chosenGene.GeneLink.InNode.id &&
+                            tmpGene.GeneLink.OutNode.id == chosenGene.GeneLink.OutNode.id &&
+                            tmpGene.GeneLink.Recurrent == chosenGene.GeneLink.Recurrent)                          
                             ||
                             //-OR-
 
                             //A match exists where In and Out are reversed and the gene being added is not recurrent
                             //and the gene existing in the pool is not recurrent
-                            (tmpGene.GeneLink.OutNode.id == mom_gene.GeneLink.InNode.id &&
-                            tmpGene.GeneLink.InNode.id == mom_gene.GeneLink.OutNode.id && !tmpGene.GeneLink.Recurrent && !mom_gene.GeneLink.Recurrent))
+                            (tmpGene.GeneLink.OutNode.id == chosenGene.GeneLink.InNode.id &&
+                            tmpGene.GeneLink.InNode.id == chosenGene.GeneLink.OutNode.id && !tmpGene.GeneLink.Recurrent && !chosenGene.GeneLink.Recurrent))
                         {
                             skip = true;
                             break;
@@ -1466,7 +1459,7 @@ namespace pritatia.NEAT
                 if (!skip)
                 {
                     traitPosition = 0;
-                    if (mom_gene.GeneLink.LinkTrait == null)
+                    if (chosenGene.GeneLink.LinkTrait == null)
                     {
                         // A gene with no link trait takes index traits[0].id - 1, which is 0 when
                         // the first trait id is 1; otherwise the offset from the first trait id is
@@ -1474,10 +1467,10 @@ namespace pritatia.NEAT
                         traitPosition = traits[0].id - 1;
                     }
                     else
-                        traitPosition = mom_gene.GeneLink.LinkTrait.id - traits[0].id;
+                        traitPosition = chosenGene.GeneLink.LinkTrait.id - traits[0].id;
 
-                    tmpInNode = mom_gene.GeneLink.InNode;
-                    tmpOutNode = mom_gene.GeneLink.OutNode;
+                    tmpInNode = chosenGene.GeneLink.InNode;
+                    tmpOutNode = chosenGene.GeneLink.OutNode;
 
                     if (tmpInNode.id < tmpOutNode.id)
                     {
@@ -1490,15 +1483,14 @@ namespace pritatia.NEAT
                         AddNodeHelper(newNodeList, newTraitList, tmpInNode, ref inode);
                     }
 
-                    // The child gene is built from mom_gene, which for matching pairs is the
+                    // The child gene is built from chosenGene, which for matching pairs is the
                     // scratch gene, with the child's trait and node objects.
-                    Gene newGene = new Gene(mom_gene, newTraitList[traitPosition], inode, onode);
+                    Gene newGene = new Gene(chosenGene, newTraitList[traitPosition], inode, onode);
 
                     newGeneList.Add(newGene);
                 }
             }
-            newGenome = new Genome(newTraitList, newNodeList, newGeneList, _id);
-            return newGenome;
+            return new Genome(newTraitList, newNodeList, newGeneList, _id);
         }
         /// <summary>
         /// Mate using single point mating
@@ -1511,7 +1503,6 @@ namespace pritatia.NEAT
             List<Trait> newTraitList = new List<Trait>();
             List<NNode> newNodeList = new List<NNode>();
             List<Gene> newGeneList = new List<Gene>();
-            Genome newGenome = null;
             int mateCounter = 0;
 
             NNode inode = null;
@@ -1519,7 +1510,7 @@ namespace pritatia.NEAT
             NNode tmpInNode = null;
             NNode tmpOutNode = null;
             Gene avgGene = null;
-            Gene mom_gene = null;
+            Gene chosenGene = null;
             int crosspoint = 0;
 
             bool skip = false;
@@ -1533,36 +1524,36 @@ namespace pritatia.NEAT
 
             avgGene = new Gene(null, null, null, 0, false, 0, 0);
 
-            // inner always names this genome's genes and outer the mate's; pi1 takes the shorter
+            // ownGenes always names this genome's genes and mateGenes the mate's; pi1 takes the shorter
             // list and pi2 the longer, whichever parent owns them.
-            IEnumerable<Gene> inner = genes, outer = mate.genes;
+            IEnumerable<Gene> ownGenes = genes, mateGenes = mate.genes;
             mIterator<Gene> pi1, pi2;
 
-            int outer_end = 0, inner_end = 0, pi1_end = 0;
+            int longerEnd = 0, shorterEnd = 0, pi2End = 0;
 
             // crosspoint is drawn with RandInt over 0 to the shorter list's count. In both
-            // branches outer_end and pi1_end are the count of the longer list, one past its last
-            // index, and inner_end that of the shorter: 4 and 6 genes give inner_end 4 and
-            // outer_end 6.
+            // branches longerEnd and pi2End are the count of the longer list, one past its last
+            // index, and shorterEnd that of the shorter: 4 and 6 genes give shorterEnd 4 and
+            // longerEnd 6.
             if (genes.Count < mate.genes.Count)
             {
                 crosspoint = Global.RandInt(0, genes.Count, true);
-                pi1 = new mIterator<Gene>(inner);
-                pi2 = new mIterator<Gene>(outer);
+                pi1 = new mIterator<Gene>(ownGenes);
+                pi2 = new mIterator<Gene>(mateGenes);
 
-                outer_end = mate.genes.Count;
-                inner_end = genes.Count;
-                pi1_end = mate.genes.Count;
+                longerEnd = mate.genes.Count;
+                shorterEnd = genes.Count;
+                pi2End = mate.genes.Count;
             }
             else
             {
                 crosspoint = Global.RandInt(0, mate.genes.Count, true);
-                pi1 = new mIterator<Gene>(outer);
-                pi2 = new mIterator<Gene>(inner);
+                pi1 = new mIterator<Gene>(mateGenes);
+                pi2 = new mIterator<Gene>(ownGenes);
 
-                outer_end = genes.Count;
-                inner_end = mate.genes.Count;
-                pi1_end = genes.Count;
+                longerEnd = genes.Count;
+                shorterEnd = mate.genes.Count;
+                pi2End = genes.Count;
             }
             // Both move onto their first gene without counting, so Index is Current's position.
             pi1.Iterator.MoveNext();
@@ -1570,7 +1561,7 @@ namespace pritatia.NEAT
 
             int count = 0;
             //mate the two
-            while (pi2.Index != outer_end)
+            while (pi2.Index != longerEnd)
             {
                 // The walk ends when pi2 has passed the longer list's last gene, and once pi1 has
                 // passed the shorter list's last gene the genes come from pi2 alone; Enabled on
@@ -1578,14 +1569,14 @@ namespace pritatia.NEAT
                 avgGene.Enabled = true;
                 
                 //this is done by default excluding later changes
-                if (pi1.Index == inner_end)
+                if (pi1.Index == shorterEnd)
                 {
-                    mom_gene = pi2.Iterator.Current;
+                    chosenGene = pi2.Iterator.Current;
                     pi2++;
                 }
-                else if (pi2.Index == pi1_end)
+                else if (pi2.Index == pi2End)
                 {
-                    mom_gene = pi1.Iterator.Current;
+                    chosenGene = pi1.Iterator.Current;
                     pi1++;
                 }
                 else
@@ -1601,9 +1592,9 @@ namespace pritatia.NEAT
                     if (tmpInnov1 == tmpInnov2)
                     {
                         if (count < crosspoint)
-                            mom_gene = pi1.Current;
+                            chosenGene = pi1.Current;
                         else if (count > crosspoint)
-                            mom_gene = pi2.Current;
+                            chosenGene = pi2.Current;
                         else
                         {
                             //Random average
@@ -1635,7 +1626,7 @@ namespace pritatia.NEAT
                             {
                                 avgGene.Enabled = false;
                             }
-                            mom_gene = avgGene;
+                            chosenGene = avgGene;
                         }
                         //will crossover 
                         pi1++;
@@ -1649,13 +1640,13 @@ namespace pritatia.NEAT
                         // pi2 moves.
                         if (count < crosspoint)
                         {
-                            mom_gene = pi1.Current;
+                            chosenGene = pi1.Current;
                             pi1++;
                             count++;
                         }
                         else
                         {
-                            mom_gene = pi2.Current;
+                            chosenGene = pi2.Current;
                             pi2++;
                         }
 
@@ -1677,15 +1668,15 @@ namespace pritatia.NEAT
                     {
                         if (
                             //A match exists where In and Out are equal and recurrent is the same
-                            (tmpGene.GeneLink.InNode.id == mom_gene.GeneLink.InNode.id &&
-                            tmpGene.GeneLink.OutNode.id == mom_gene.GeneLink.OutNode.id &&
-                            tmpGene.GeneLink.Recurrent == mom_gene.GeneLink.Recurrent)
+                            (tmpGene.GeneLink.InNode.id == chosenGene.GeneLink.InNode.id &&
+                            tmpGene.GeneLink.OutNode.id == chosenGene.GeneLink.OutNode.id &&
+                            tmpGene.GeneLink.Recurrent == chosenGene.GeneLink.Recurrent)
                             ||
                             //-OR-
                             //A match exists where In and Out are reversed and the gene being added is not recurrent
                             //and the gene existing in the pool is not recurrent
-                            (tmpGene.GeneLink.OutNode.id == mom_gene.GeneLink.InNode.id &&
-                            tmpGene.GeneLink.InNode.id == mom_gene.GeneLink.OutNode.id && !tmpGene.GeneLink.Recurrent && !mom_gene.GeneLink.Recurrent))
+                            (tmpGene.GeneLink.OutNode.id == chosenGene.GeneLink.InNode.id &&
+                            tmpGene.GeneLink.InNode.id == chosenGene.GeneLink.OutNode.id && !tmpGene.GeneLink.Recurrent && !chosenGene.GeneLink.Recurrent))
                         {
                             skip = true;
                             break;
@@ -1698,15 +1689,15 @@ namespace pritatia.NEAT
                 if (!skip)
                 {
                     traitPosition = 0;
-                    if (mom_gene.GeneLink.LinkTrait == null)
+                    if (chosenGene.GeneLink.LinkTrait == null)
                     {
                         traitPosition = traits[0].id - 1;
                     }
                     else
-                        traitPosition = mom_gene.GeneLink.LinkTrait.id - traits[0].id;
+                        traitPosition = chosenGene.GeneLink.LinkTrait.id - traits[0].id;
 
-                    tmpInNode = mom_gene.GeneLink.InNode;
-                    tmpOutNode = mom_gene.GeneLink.OutNode;
+                    tmpInNode = chosenGene.GeneLink.InNode;
+                    tmpOutNode = chosenGene.GeneLink.OutNode;
 
                     if (tmpInNode.id < tmpOutNode.id)
                     {
@@ -1721,15 +1712,14 @@ namespace pritatia.NEAT
 
                     // Add the Nodes independently
 
-                    Gene newGene = new Gene(mom_gene, newTraitList[traitPosition], inode, onode);
+                    Gene newGene = new Gene(chosenGene, newTraitList[traitPosition], inode, onode);
 
                     newGeneList.Add(newGene);
                 }
                 // skip is declared outside the loop, so it is cleared after every pass.
                 skip = false;
             }
-            newGenome = new Genome(newTraitList, newNodeList, newGeneList, _id);
-            return newGenome;
+            return new Genome(newTraitList, newNodeList, newGeneList, _id);
         }
 
         /// <summary>
@@ -1844,11 +1834,11 @@ namespace pritatia.NEAT
             float cold_chance;
 
             // For each non-frozen gene a draw span decides: above perturb_chance the weight is
-            // nudged by randDouble, above cold_chance it is replaced, otherwise it stays. With the
+            // nudged by randStep, above cold_chance it is replaced, otherwise it stays. With the
             // oldmut thresholds a span of 0.5 nudges, 0.2 replaces and 0.05 keeps.
-            foreach (Gene critique in genes)
+            foreach (Gene gene in genes)
             {
-                if (!critique.FrozenMut)
+                if (!gene.FrozenMut)
                 {
                     if (oldmut)
                     {
@@ -1883,31 +1873,31 @@ namespace pritatia.NEAT
                     }
 
                     // The step is RandNeg() times RandFloat(0, 1) times _power; ramp stays 1 here.
-                    float randDouble = Global.RandNeg() * Global.RandFloat(0, 1) * _power * ramp;
+                    float randStep = Global.RandNeg() * Global.RandFloat(0, 1) * _power * ramp;
 
                     if (_m == Mutator.Gaussian)
                     {
                         float span = Global.RandFloat(0, 1);
                         if (span > perturb_chance)
-                            critique.GeneLink.Weight += randDouble;
+                            gene.GeneLink.Weight += randStep;
                         else if (span > cold_chance)
-                            critique.GeneLink.Weight = randDouble;
+                            gene.GeneLink.Weight = randStep;
                     }
                     else if (_m == Mutator.ColdGaussian)
                     {
                         // ColdGaussian replaces every non-frozen weight outright with the step
                         // value.
-                        critique.GeneLink.Weight = randDouble;
+                        gene.GeneLink.Weight = randStep;
                     }
 
                     // Weights are clamped to ±8 whatever the mutator, and MutationValue follows
                     // the final weight, which is the value Compatibility compares.
-                    if (critique.GeneLink.Weight > max_weight)
-                        critique.GeneLink.Weight = max_weight;
-                    else if (critique.GeneLink.Weight < -max_weight)
-                        critique.GeneLink.Weight = -max_weight;
+                    if (gene.GeneLink.Weight > max_weight)
+                        gene.GeneLink.Weight = max_weight;
+                    else if (gene.GeneLink.Weight < -max_weight)
+                        gene.GeneLink.Weight = -max_weight;
 
-                    critique.MutationValue = critique.GeneLink.Weight;
+                    gene.MutationValue = gene.GeneLink.Weight;
 
                     ++gcount;
                 }
@@ -1971,7 +1961,7 @@ namespace pritatia.NEAT
             bool found = false;
 
             int rand1 = 0;
-            int placeholder = 0;
+            int splitIndex = 0;
 
             Gene gene = null;
             NLink link = null;
@@ -1989,7 +1979,7 @@ namespace pritatia.NEAT
                     ++tries;
                 else
                 {
-                    placeholder = rand1;
+                    splitIndex = rand1;
                     gene = genes[rand1];
                     found = true;
                 }
@@ -2000,7 +1990,7 @@ namespace pritatia.NEAT
             }
             // The split gene stays in the genome, disabled, so its innovation remains for
             // Compatibility and mating.
-            genes[placeholder].Enabled = false;
+            genes[splitIndex].Enabled = false;
             link = gene.GeneLink;
             tWeight = link.Weight;
             newin = link.InNode;
@@ -2011,21 +2001,21 @@ namespace pritatia.NEAT
 
             //===============Create the new Gene==========
             bool done = false;
-            int notFound = 0;
+            int innovIndex = 0;
             // Scans the shared innovations for the same split: a NewNode entry with the same in
             // and out ids and the same old innovation. A hit reuses its node id and both
             // innovation numbers, so the same split in different genomes produces matching genes.
             while (!done)
             {
                 Innovation curInnov = null;
-                if (notFound < _innovs.Count)
-                    curInnov = _innovs[notFound];
+                if (innovIndex < _innovs.Count)
+                    curInnov = _innovs[innovIndex];
 
                 // No earlier split matched, so fresh numbers come from the caller's counters:
                 // _nodeId is used and then advanced, and with _curInnov at 40 the genes get 40 and
                 // 41, _curInnov ends at 42, and the new Innovation records 40, 41 and the old
                 // gene's innovation.
-                if (notFound >= _innovs.Count)
+                if (innovIndex >= _innovs.Count)
                 {
                     tmpTrait = link.LinkTrait;
                     tmpNode = new NNode(NodeType.Neuron, NodePlacement.Hidden, _nodeId++);
@@ -2055,7 +2045,7 @@ namespace pritatia.NEAT
                 }
                 else
                 {
-                    notFound++;
+                    innovIndex++;
                 }
             }
 

@@ -205,9 +205,9 @@ namespace pritatia.NEAT
         /// </summary>
         public bool Speciate()
         {
-            // organismCounter counts the species created by this call and provides their ids,
+            // speciesCounter counts the species created by this call and provides their ids,
             // starting at 1. Its final value is stored in lastSpecies.
-            int organismCounter = 0;
+            int speciesCounter = 0;
             int currSpeciesId = 0;
 
 
@@ -223,7 +223,7 @@ namespace pritatia.NEAT
                 //Check empty species
                 if (currSpeciesId == this.species.Count)
                 {
-                    Species temp2 = new Species(++organismCounter, false);
+                    Species temp2 = new Species(++speciesCounter, false);
                     this.species.Add(temp2);
                     temp2.AddOrganism(currOrg);
                     currOrg.Species = temp2;
@@ -255,7 +255,7 @@ namespace pritatia.NEAT
                         // firstOrg is set to null only on a match, so a non-null value here means
                         // every species was tried. The new species is appended at index
                         // currSpeciesId, which now equals the old count.
-                        Species temp2 = new Species(++organismCounter, false);
+                        Species temp2 = new Species(++speciesCounter, false);
                         temp2.AddOrganism(currOrg);
                         this.species.Add(temp2);
                         currOrg.Species = this.species[currSpeciesId];
@@ -263,7 +263,7 @@ namespace pritatia.NEAT
                 }
             }
 
-            this.lastSpecies = organismCounter;
+            this.lastSpecies = speciesCounter;
             return true;
         }
 
@@ -292,8 +292,8 @@ namespace pritatia.NEAT
 
             int numStolen = Global.StolenChildren;
 
-            int halfK = 0;
-            int quartK = 0;
+            int fifthStolen = 0;
+            int tenthStolen = 0;
             int tempStolen = 0;
 
             int eliteCounter = 0;
@@ -516,12 +516,12 @@ namespace pritatia.NEAT
                     }
                 }
 
-                // Example: 20 stolen children give halfK 4 and quartK 2. The first three species,
+                // Example: 20 stolen children give fifthStolen 4 and tenthStolen 2. The first three species,
                 // best first, whose LastImproved is within DropOffAge get 4, 4 and 2. Each share
                 // also becomes that species' champion quota, and a share is skipped if too few
                 // children remain.
-                halfK = tempStolen / 5;
-                quartK = tempStolen / 10;
+                fifthStolen = tempStolen / 5;
+                tenthStolen = tempStolen / 10;
                 speciesIndex = 0;
 
                 //Give the stolen children to the best improving species
@@ -532,10 +532,10 @@ namespace pritatia.NEAT
                         speciesIndex++;
                     }
 
-                    int stolenShare = halfK;
+                    int stolenShare = fifthStolen;
                     if (i == 2)
                     {
-                        stolenShare = quartK;
+                        stolenShare = tenthStolen;
                     }
 
                     if (tempStolen >= stolenShare && speciesIndex != sortedSpecies.Count)
@@ -605,13 +605,13 @@ namespace pritatia.NEAT
             // species is found again by its id. Species appended during breeding are visited too,
             // but they start with zero expected offspring and breed nothing.
             int curSpeciesNum = 0;
-            int skipID = species[curSpeciesNum].id;
+            int curSpeciesId = species[curSpeciesNum].id;
             while (curSpeciesNum != species.Count)
             {
                 species[curSpeciesNum].Reproduce(this, sortedSpecies, _gen);
                 for (int k = 0; k != this.species.Count; k++)
                 {
-                    if (this.species[k].id == skipID)
+                    if (this.species[k].id == curSpeciesId)
                     {
                         curSpeciesNum = k;
                     }
@@ -620,7 +620,7 @@ namespace pritatia.NEAT
 
                 if (curSpeciesNum != species.Count)
                 {
-                    skipID = species[curSpeciesNum].id;
+                    curSpeciesId = species[curSpeciesNum].id;
                 }
             }
 
@@ -779,17 +779,17 @@ namespace pritatia.NEAT
             // The score is fitness divided by species size, so members of large species score
             // lower and are culled first. Only organisms at MaturityMinimum or above are
             // considered, and a score must be below 1000000 to be picked.
-            float minFitness = 0;
-            float highFitness = 1000000;
+            float score = 0;
+            float lowestScore = 1000000;
             Organism worstOrganism = null;
             Species s = null;
 
             foreach (Organism o in this.organisms)
             {
-                minFitness = o.Fitness / o.Species.Organisms.Count;
-                if (minFitness < highFitness && o.Maturity >= Global.MaturityMinimum)
+                score = o.Fitness / o.Species.Organisms.Count;
+                if (score < lowestScore && o.Maturity >= Global.MaturityMinimum)
                 {
-                    highFitness = minFitness;
+                    lowestScore = score;
                     worstOrganism = o;
                     s = o.Species;
                 }

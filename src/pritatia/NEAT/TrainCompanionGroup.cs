@@ -578,8 +578,6 @@ namespace pritatia.NEAT
         /// </summary>
         private Genome FirstGenome()
         {
-            Genome FirstGenome = null;
-
             // Three traits that differ only in their first parameter; GenerateGeneList cycles the
             // genes through them.
             List<Trait> tList = new List<Trait>()
@@ -620,9 +618,7 @@ namespace pritatia.NEAT
             List<Gene> gList = GenerateGeneList(ref nList, ref tList, 0, 15, 15);
 
             // Create Genome with above genes
-            FirstGenome = new Genome(tList, nList, gList, 1);
-
-            return FirstGenome;
+            return new Genome(tList, nList, gList, 1);
         }
 
         /// <summary>
@@ -631,8 +627,6 @@ namespace pritatia.NEAT
         /// </summary>
         private Genome FirstGenome2()
         {
-            Genome FirstGenome = null;
-
             List<Trait> tList = new List<Trait>()
             {
                 new Trait(new float[] { 0.1f, 0, 0, 0, 0, 0 }, 1),
@@ -665,9 +659,7 @@ namespace pritatia.NEAT
             List<Gene> gList = GenerateGeneList(ref nList, ref tList, 0, 9, 9);
 
             // Create Genome with above genes
-            FirstGenome = new Genome(tList, nList, gList, 1);
-
-            return FirstGenome;
+            return new Genome(tList, nList, gList, 1);
         }
 
         /// <summary>
@@ -677,8 +669,6 @@ namespace pritatia.NEAT
         /// </summary>
         private Genome FirstGenome3()
         {
-            Genome FirstGenome = null;
-
             List<Trait> tList = new List<Trait>()
             {
                 new Trait(new float[] { 0.1f, 0, 0, 0, 0, 0 }, 1),
@@ -716,9 +706,7 @@ namespace pritatia.NEAT
             List<Gene> gList = GenerateGeneList(ref nList, ref tList, 0, 14, 14);
 
             // Create Genome with above genes
-            FirstGenome = new Genome(tList, nList, gList, 1);
-
-            return FirstGenome;
+            return new Genome(tList, nList, gList, 1);
         }
 
         /// <summary>
@@ -739,12 +727,12 @@ namespace pritatia.NEAT
             // from doing the evolutionary process
 
             // So we go through each output and connect it to all inputs with random weights
-            for (int outputSrt = firstOutput; outputSrt < nodes.Count; outputSrt++)
+            for (int outputIndex = firstOutput; outputIndex < nodes.Count; outputIndex++)
             {
-                for (int inputEnd = firstInput; inputEnd < inputCount; inputEnd++)
+                for (int inputIndex = firstInput; inputIndex < inputCount; inputIndex++)
                 {
                     // Create and add gene based on input / output etc
-                    gList.Add(new Gene(traits[tCounter], nodes[inputEnd], nodes[outputSrt], 0, false, innov,
+                    gList.Add(new Gene(traits[tCounter], nodes[inputIndex], nodes[outputIndex], 0, false, innov,
                         0));
 
                     tCounter++; // count through our traits so each gene doesn't have the same params
