@@ -399,13 +399,13 @@ namespace pritatia.game
         private float EnemyDetectionWithRotation(Transform _enemy)
         {
             // make 2d vector with X and Z because Z is vertical axis
-            Vector2 enemy = new Vector2(transform.position.x, transform.position.z);
-            // enemy holds this object's x/z position and companion holds _enemy's, so target
+            Vector2 companionPos = new Vector2(transform.position.x, transform.position.z);
+            // companionPos holds this object's x/z position and enemyPos holds _enemy's, so target
             // points from this companion to the enemy on the ground plane.
-            Vector2 companion = new Vector2(_enemy.transform.position.x, _enemy.transform.position.z);
+            Vector2 enemyPos = new Vector2(_enemy.transform.position.x, _enemy.transform.position.z);
 
             // Calculate directional vector between enemy and companion
-            Vector2 target = companion - enemy;
+            Vector2 target = enemyPos - companionPos;
 
             // Determine the angle in degrees
             // to calculate angle you need the direction vector between point A and B, and then
@@ -441,11 +441,11 @@ namespace pritatia.game
         private float EnemyDetection(Transform _enemy)
         {
             // make 2d vector with X and Z because Z is vertical axis
-            Vector2 enemy = new Vector2(transform.position.x, transform.position.z);
-            Vector2 companion = new Vector2(_enemy.transform.position.x, _enemy.transform.position.z);
+            Vector2 companionPos = new Vector2(transform.position.x, transform.position.z);
+            Vector2 enemyPos = new Vector2(_enemy.transform.position.x, _enemy.transform.position.z);
 
             // Calculate directional vector between enemy and companion
-            Vector2 target = companion - enemy;
+            Vector2 target = enemyPos - companionPos;
 
             // Determine the angle in degrees
             float angle = Mathf.Atan2(target.y, target.x) * 57.29578f;
