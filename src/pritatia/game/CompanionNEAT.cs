@@ -196,7 +196,7 @@ namespace pritatia.game
 
             if (!Global.GroupTraining)
             {
-                healthbar.currentHealth = (int)this.health;
+                healthbar.currentHealth = this.health;
                 DrawDebugLine();
             }
 

@@ -146,12 +146,12 @@ namespace pritatia.game
             Vector3 origPos = origin.position;
             Vector3 rayPoint = Vector3.zero;
             
-            int segAngle = (int)(angle / this.segments);
+            int segAngle = angle / this.segments;
             float segOffset = 0;
             
             if (this.sensoryType == SensoryType.Arc || this.sensoryType == SensoryType.CameraArc)
             {
-                segOffset = (float)(segAngle) * 0.5f;
+                segOffset = segAngle * 0.5f;
             }
 
             // starting angle
@@ -191,12 +191,12 @@ namespace pritatia.game
             Vector3 origPos = origin.position;
             Vector3 rayPoint = Vector3.zero;
 
-            int segAngle = (int)(angle / (this.segments / 2));
+            int segAngle = angle / (this.segments / 2);
             float segOffset = 0;
 
             if (this.sensoryType == SensoryType.Arc || this.sensoryType == SensoryType.CameraArc)
             {
-                segOffset = (float)(segAngle) * 0.5f;
+                segOffset = segAngle * 0.5f;
             }
 
             // starting angle

@@ -64,7 +64,7 @@ namespace pritatia.game
 
         public virtual void Start () 
         {
-            rb = GetComponent<Rigidbody>() as Rigidbody;
+            rb = GetComponent<Rigidbody>();
             jumpButton = KeyCode.Space;
 
             jumpBox = GetComponentInChildren<BoxCollider>();
