@@ -320,9 +320,9 @@ namespace pritatia.game
                 // Output 4 holds or releases button 5, which ShootInput reads, so firing goes on
                 // for as long as the output stays on.
                 if (Conversions.FloatToBool(output[4]))
-                    controller.PressButton(5);
+                    controller.PressButton((int)ButtonType.Attack_Two);
                 else
-                    controller.ReleaseButton(5);
+                    controller.ReleaseButton((int)ButtonType.Attack_Two);
 
                 // Outputs 5 and 6 choose the sign of the horizontal aim. Left wins if both are on,
                 // and if neither is on the value stays 0, which TargetClosest3 replaces with the
@@ -349,7 +349,7 @@ namespace pritatia.game
                 controller.KeypadInput = new bool[4];
                 // With nothing in view, the keypad and fire button are released so the companion
                 // stops moving and shooting, and EnemyDir reads 0.
-                controller.ReleaseButton(5);
+                controller.ReleaseButton((int)ButtonType.Attack_Two);
                 enemyDir = 0;
                 inLOF = false;
             }
@@ -619,7 +619,7 @@ namespace pritatia.game
         {
             // Accepting Pressed as well as Down keeps the gun firing while output 4 holds button
             // 5.
-            return controller[5] == ButtonState.Down || controller[5] == ButtonState.Pressed;
+            return controller[(int)ButtonType.Attack_Two] == ButtonState.Down || controller[(int)ButtonType.Attack_Two] == ButtonState.Pressed;
         }
         /// <summary>
         /// No practical use for companion switch input

@@ -235,7 +235,7 @@ namespace pritatia.game
             inLOF = Physics.Raycast(LOF, out hit, 1000, mask);
             LOFdistance = GetDistance().x;
 
-            if (inLOF && controller.Buttons[5] == ButtonState.Pressed)
+            if (inLOF && controller.Buttons[(int)ButtonType.Attack_Two] == ButtonState.Pressed)
             {
                 LOFtime += Time.deltaTime;
             }
@@ -392,7 +392,7 @@ namespace pritatia.game
 
         protected override bool ShootInput()
         {
-            return controller[5] == ButtonState.Held || controller[5] == ButtonState.Pressed;
+            return controller[(int)ButtonType.Attack_Two] == ButtonState.Held || controller[(int)ButtonType.Attack_Two] == ButtonState.Pressed;
         }
 
         protected override bool SwitchInput()
