@@ -151,7 +151,7 @@ namespace pritatia.game
             //+++ Spawn Pads.
 
             //Pick random spawn point from transforms.
-            int spawnPointIndex = Random.Range(0, 4);
+            int spawnPointIndex = Random.Range(0, spawnPointSum);
 
             //Set position of the particle system.
             Vector3 spawnPos = spawnPoints[spawnPointIndex].position;
@@ -197,7 +197,7 @@ namespace pritatia.game
             //+++ Spawn Pads.
 
             //Pick random spawn point from transforms.
-            int spawnPointIndex = Random.Range(0, 4);
+            int spawnPointIndex = Random.Range(0, spawnPointSum);
 
             //Set position of the particle system.
             Vector3 spawnPos = spawnPoints[spawnPointIndex].position;
