@@ -155,8 +155,8 @@ namespace pritatia.BPNetwork
             Debug.Log("Loading Network save file...");
 
             Stream openFileStream = File.Open(filename, FileMode.Open);
-            BinaryFormatter bp = new BinaryFormatter();
-            NNSaveFormat save = bp.Deserialize(openFileStream) as NNSaveFormat;
+            BinaryFormatter bf = new BinaryFormatter();
+            NNSaveFormat save = bf.Deserialize(openFileStream) as NNSaveFormat;
 
             openFileStream.Close();     //close network save file
 
@@ -175,9 +175,9 @@ namespace pritatia.BPNetwork
             TextAsset txtGet = Resources.Load(filename) as TextAsset;
 
             var fileContents = new MemoryStream(File.ReadAllBytes(Application.streamingAssetsPath + "/" + filename));        //Obtain file
-            BinaryFormatter bp = new BinaryFormatter();                                                 //Get neural network file data
+            BinaryFormatter bf = new BinaryFormatter();                                                 //Get neural network file data
 
-            NNSaveFormat save = bp.Deserialize(fileContents) as NNSaveFormat;
+            NNSaveFormat save = bf.Deserialize(fileContents) as NNSaveFormat;
 
             //all nLayers are handed over via constructor rather than by manipulating constructor created nLayers
             //because layers are private, accessing the Bp nodes in each layer is tricky, so we will instead use
