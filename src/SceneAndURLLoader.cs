@@ -11,7 +11,7 @@ public class SceneAndURLLoader : MonoBehaviour {        // Used to manage scene 
     private void Awake()
     {
         // Looked up once; SceneLoad needs a PauseMenu child to exist.
-        m_PauseMenu= (PauseMenu)GetComponentInChildren<PauseMenu>();
+        m_PauseMenu= GetComponentInChildren<PauseMenu>();
         
     }
 
