@@ -76,11 +76,11 @@ namespace pritatia.HopfieldNetwork
             }
             
             // Have to subtract the identity matrix from result, otherwise if any IL are 0 (match) it'll break the training
-            Matrix _n = Matrix.CreateIdentityMatrix(_result.RowCount);
+            Matrix _identity = Matrix.CreateIdentityMatrix(_result.RowCount);
 
             // With entries of ±1, the outer product's diagonal is all 1, so this zeroes it and
             // leaves no self-connections.
-            _result -= _n;
+            _result -= _identity;
 
             // Finally add the result to the network (additive learning)
             weightMatrix += _result;
