@@ -410,7 +410,7 @@ namespace pritatia.game
             // Determine the angle in degrees
             // to calculate angle you need the direction vector between point A and B, and then
             // convert to degrees
-            float angle = Mathf.Atan2(target.y, target.x) * 57.29578f;
+            float angle = Mathf.Atan2(target.y, target.x) * Mathf.Rad2Deg;
 
             // determine cmpanion's rotation
             float compRot = Conversions.RotationClamp(transform.rotation.eulerAngles.y, 180);
@@ -448,7 +448,7 @@ namespace pritatia.game
             Vector2 target = enemyPos - companionPos;
 
             // Determine the angle in degrees
-            float angle = Mathf.Atan2(target.y, target.x) * 57.29578f;
+            float angle = Mathf.Atan2(target.y, target.x) * Mathf.Rad2Deg;
 
             float direction = angle * 0.0055555557f;
 
