@@ -91,31 +91,24 @@ namespace pritatia
 
         public Matrix GetRowAsMatrix(int rowIndex)
         {
-            Matrix returnValue = new Matrix();
-
             float[] row = new float[coloumCount];
             for(int i = 0; i < coloumCount; i++)
             {
                 row[i] = this[rowIndex, i];
             }
 
-            returnValue = CreateRowMatrix(row);
-
-            return returnValue;
+            return CreateRowMatrix(row);
         }
 
         public Matrix GetColoumAsMatrix(int coloumIndex)
         {
-            Matrix returnValue = new Matrix();
-
             float[] coloum = new float[rowCount];
             for(int i = 0; i < rowCount; i++)
             {
                 coloum[i] = this[i, coloumIndex];
             }
 
-            returnValue = CreateColoumMatrix(coloum);
-            return returnValue;
+            return CreateColoumMatrix(coloum);
         }
 
 
@@ -135,11 +128,7 @@ namespace pritatia
 
         public float[] ToArray()
         {
-            float[] vector = new float[size];
-
-            vector = innerMatrix.Cast<float>().ToArray();
-
-            return vector;
+            return innerMatrix.Cast<float>().ToArray();
         }
 
         public void Clear()
@@ -196,11 +185,7 @@ namespace pritatia
 
         public float Sum()
         {
-            float total = 0;
-
-            total = innerMatrix.Cast<float>().Sum();
-
-            return total;
+            return innerMatrix.Cast<float>().Sum();
         }
 
         public bool isSquare()

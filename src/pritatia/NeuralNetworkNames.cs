@@ -11,11 +11,7 @@ namespace pritatia
 
         public static string GenerateName(string saveName = "NeuralNetwork" )
         {
-            string name = string.Empty;
-
-            name = "(" + DateTime.Now.Day + "_" + DateTime.Now.Month + ")" + saveName + "(" + DateTime.Now.Hour + "_" + DateTime.Now.Minute + ")";
-
-            return name;
+            return "(" + DateTime.Now.Day + "_" + DateTime.Now.Month + ")" + saveName + "(" + DateTime.Now.Hour + "_" + DateTime.Now.Minute + ")";
         }
     }
 }
