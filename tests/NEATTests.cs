@@ -102,6 +102,29 @@ namespace Tests
         }
 
         [Fact]
+        public void AGenerationThatAllScoresZeroStillBreeds()
+        {
+            object population = SeedPopulation();
+            // One species of 19: an odd count, which once floored NaN expectations into int.MinValue.
+            Global.CompatThreshold = 1000f;
+            try
+            {
+                object removed = Organisms(population).Last();
+                Call(Prop(removed, "Species"), "RemoveOrganism", removed);
+                ((IList)Prop(population, "Organisms")).Remove(removed);
+                foreach (object o in Organisms(population))
+                    o.GetType().GetProperty("Fitness").SetValue(o, 0f);
+                Call(population, "RankSpecies");
+                Call(population, "Epoch", 1, 5);
+                AssertValid(population, 19);
+            }
+            finally
+            {
+                Global.Initialise();
+            }
+        }
+
+        [Fact]
         public void MatingAndMutationKeepGenomesValid()
         {
             object population = SeedPopulation();

@@ -351,10 +351,11 @@ namespace pritatia.NEAT
 
             // The average is taken over the adjusted Fitness values, so the expectations below sum
             // to the organism count. Example: adjusted fitness values of 1, 2 and 3 give an
-            // average of 2 and expectations of 0.5, 1 and 1.5.
+            // average of 2 and expectations of 0.5, 1 and 1.5. When every value is 0, each
+            // organism expects 1.
             foreach (Organism o in this.organisms)
             {
-                o.ExpectedOffspring = o.Fitness / overallAverage;
+                o.ExpectedOffspring = overallAverage == 0 ? 1 : o.Fitness / overallAverage;
             }
 
             // skim carries the fractional leftovers from one species into the next, so rounding is
