@@ -70,6 +70,18 @@ namespace Tests
         }
 
         [Fact]
+        public void BulletsThroughAnEnemysDetectorAreNotTakenForAFighter()
+        {
+            SceneRunner run = PlayerAlone();
+            Transform player = SceneRunner.Find<Transform>("Player");
+            // Faces the player, so the shots pass through the detector in front of it to its body.
+            Enemy enemy = PlaceEnemy(run, EnemyTypes.Common, new Vector3(0.4f, 0, 8), player);
+            run.Play(40, "3-13:Mouse0");
+            Assert.True(enemy.health < 100, "enemy health " + enemy.health);
+            Assert.False(enemy.GetComponentInChildren<Detector>().detectedFlag);
+        }
+
+        [Fact]
         public void SlashKnocksAnEnemyBackOncePerSlash()
         {
             SceneRunner run = PlayerAlone();

@@ -135,10 +135,10 @@ namespace Player
             target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
         }
 
-        /// <summary> The player's bullet, or the companions' (CompanionBullet). </summary>
+        /// <summary> The player's bullet, or the companions' (CompanionBullet), on Default: no fighter, so enemy detectors do not meet it. </summary>
         public static GameObject Bullet(bool companion)
         {
-            GameObject root = Build.Obj(companion ? "CompanionBullet" : "Bullet", null, Vector3.zero, "Player");
+            GameObject root = Build.Obj(companion ? "CompanionBullet" : "Bullet", null, Vector3.zero, "Default");
             if (companion) root.AddComponent<CompanionBullet>(); else root.AddComponent<Bullet>();
             Build.Sphere(root, 0.25f, true);
             Build.Body(root, 1f, true);
